@@ -1,0 +1,10 @@
+namespace BRIRIVO
+{
+    public enum GameMode
+    {
+        NoneSelected,
+        BestOfFive,
+        ToTheMoon,
+        Stars
+    }
+}

@@ -1,0 +1,13 @@
+namespace BRIRIVO
+{
+    public enum MainMenu
+    {
+        Restart,
+        LiveParty,
+        TopScores,
+        RocketPaint,
+        Options,
+        Credits,
+        Exit
+    }
+}

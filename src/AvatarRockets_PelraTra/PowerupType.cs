@@ -1,0 +1,11 @@
+namespace BRIRIVO
+{
+    public enum PowerupType
+    {
+        Star,
+        Health,
+        JetFuel,
+        JetUpgrade,
+        Monkey
+    }
+}
