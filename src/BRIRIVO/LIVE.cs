@@ -158,7 +158,7 @@ namespace BRIRIVO
                 }
             }
 
-            if (Main.GameMode != GameMode.Emerson)
+            if (Main.GameMode != GameMode.NoneSelected)
             {
                 e.Gamer.Tag = new LivePlayer(e.Gamer.Gamertag, 0);
             }

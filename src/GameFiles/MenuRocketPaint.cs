@@ -199,7 +199,7 @@ namespace BRIRIVO
 
             colorPicker = new Vector2(820 + picker.Width / 2, 600 + picker.Height / 2);
 
-            renderTarget = new RenderTarget2D(game.GraphicsDevice, brush[brushId].Width, brush[brushId].Height, 1, SurfaceFormat.Color);
+            renderTarget = new RenderTarget2D(game.GraphicsDevice, brush[brushId].Width, brush[brushId].Height, false, SurfaceFormat.Color, DepthFormat.None);
 
             menuSwoosh = game.Content.Load<SoundEffect>("Sounds/MenuSwoosh");
 
@@ -736,7 +736,7 @@ namespace BRIRIVO
 
                 {
 
-                    renderTarget = new RenderTarget2D(game.GraphicsDevice, brush[brushId].Width, brush[brushId].Height, 1, SurfaceFormat.Color);
+                    renderTarget = new RenderTarget2D(game.GraphicsDevice, brush[brushId].Width, brush[brushId].Height, false, SurfaceFormat.Color, DepthFormat.None);
 
                 }
 

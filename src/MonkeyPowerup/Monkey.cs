@@ -1,4 +1,3 @@
-using FENVOLOR.Scenes;
 using FENVOLOR.CollisionDetection2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

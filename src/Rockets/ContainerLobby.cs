@@ -111,7 +111,7 @@ namespace BRIRIVO
                         foreach (NetworkGamer player in Main.live.NetworkSession.AllGamers)
                         {
                             LivePlayer p = player.Tag as LivePlayer;
-                            Main.live.PacketWriter.Write((int)LiveMessageType.SCORE);
+                            Main.live.PacketWriter.Write((int)LIVE.NetworkState.sendScore);
                             Main.live.PacketWriter.Write(p.Gamer);
                             Main.live.PacketWriter.Write(p.Score);
                             gamer.SendData(Main.live.PacketWriter, SendDataOptions.ReliableInOrder);
@@ -265,7 +265,7 @@ namespace BRIRIVO
                                             player.Height = 0;
                                             player.TotalHeight = 0;
 
-                                            Main.live.PacketWriter.Write((int)LiveMessageType.SENDSTATS);
+                                            Main.live.PacketWriter.Write((int)LIVE.NetworkState.reset);
                                             Main.live.PacketWriter.Write(player.Attempts);
                                             Main.live.PacketWriter.Write(player.MaxHeight);
                                             Main.live.PacketWriter.Write(player.Stars);

@@ -22,7 +22,7 @@ namespace BRIRIVO
 
         public Avatar2D(Game game)
         {
-            renderTarget = new RenderTarget2D(game.GraphicsDevice, 1280, 720, 1, SurfaceFormat.Color);
+            renderTarget = new RenderTarget2D(game.GraphicsDevice, 1280, 720, false, SurfaceFormat.Color, DepthFormat.Depth24);
 
             isAvatarLoaded = false;
         }

@@ -96,7 +96,7 @@ namespace BRIRIVO
             if(GameHelper.ValidGamerProfileSignIn())
             if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
             {
-                if (Main.GameMode == Main.eGamemode.SinglePlayer)
+                if (Main.GameMode == GameMode.NoneSelected)
                 {
                     if (!Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsGuest)
                     {

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using FENVOLOR.Helpers;
+using FENVOLOR;
 
 namespace BRIRIVO
 {

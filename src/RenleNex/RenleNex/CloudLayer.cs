@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using FENVOLOR.Particles;
 using FENVOLOR.Helpers;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,4 +1,3 @@
-using FENVOLOR.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

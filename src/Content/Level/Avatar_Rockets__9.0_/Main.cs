@@ -722,7 +722,7 @@ namespace BRIRIVO
                                 p.Height = Height;
                                 p.Attempts++;
 
-                                live.PacketWriter.Write((int)NetworkCommand.UpdateHeight);
+                                live.PacketWriter.Write((int)LIVE.NetworkState.showPosition);
                                 live.PacketWriter.Write(Height);
                                 live.PacketWriter.Write(p.Attempts);
                                 live.PacketWriter.Write(p.MaxHeight);
@@ -754,7 +754,7 @@ namespace BRIRIVO
                                 p.TotalHeight += p.MaxHeight;
                                 p.MaxHeight = 0;
                                  
-                                live.PacketWriter.Write((int)NetworkCommand.TTMCompleteAttempt);
+                                live.PacketWriter.Write((int)LIVE.NetworkState.sentTotalHeight);
                                 live.PacketWriter.Write(p.TotalHeight);
                                 live.PacketWriter.Write(p.MaxHeight);
 
@@ -985,7 +985,7 @@ namespace BRIRIVO
                                             p.Height = 0;
                                             p.TotalHeight = 0;
 
-                                            live.PacketWriter.Write((int)NetworkCommand.ResetAll);
+                                            live.PacketWriter.Write((int)LIVE.NetworkState.reset);
                                             live.PacketWriter.Write(p.Attempts);
                                             live.PacketWriter.Write(p.MaxHeight);
                                             live.PacketWriter.Write(p.Stars);
@@ -999,7 +999,7 @@ namespace BRIRIVO
                                                 if (s.Gamertag == p.Gamer)
                                                 {
                                                     p.AvatarDescription = s.Avatar.Description;
-                                                    live.PacketWriter.Write((int)NetworkCommand.Avatar);
+                                                    live.PacketWriter.Write((int)LIVE.NetworkState.avatarDescription);
                                                     live.PacketWriter.Write(p.AvatarDescription);
                                                     l.SendData(live.PacketWriter, SendDataOptions.Reliable);
                                                     break;
@@ -1135,7 +1135,7 @@ namespace BRIRIVO
                                             }
                                         }
 
-                                        live.PacketWriter.Write((int)NetworkCommand.UpdateHeight);
+                                        live.PacketWriter.Write((int)LIVE.NetworkState.showPosition);
                                         live.PacketWriter.Write(Height);
                                         live.PacketWriter.Write(p.Attempts);
                                         live.PacketWriter.Write(p.MaxHeight);

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using FENVOLOR.Helpers;
+using FENVOLOR;
 
 namespace BRIRIVO
 {
