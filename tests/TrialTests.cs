@@ -1,0 +1,89 @@
+using System.Diagnostics;
+using BRIRIVO;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace AvatarRockets.Tests
+{
+    public class TrialTests
+    {
+        class Marketplace : TraceListener
+        {
+            public int Shown;
+            public override void Write(string message) { }
+            public override void WriteLine(string message) { if (message.StartsWith("Guide: marketplace")) Shown++; }
+        }
+
+        // Start on the title, then d-pad right in Launch to the 0-based rocket.
+        static void ToRocket(Main game, int rocket)
+        {
+            game.ToTitle();
+            game.Press(Keys.Enter);
+            game.Frames(3);
+            for (int i = 0; i < rocket; i++) game.Press(Keys.Right);
+            Assert.Equal(rocket, Main.menu.menuRestart.iSelectedRocket);
+        }
+
+        static void Run(System.Action<Main, Marketplace> body)
+        {
+            Marketplace market = new Marketplace();
+            Trace.Listeners.Add(market);
+            try { Harness.Play(game => body(game, market)); }
+            finally
+            {
+                Trace.Listeners.Remove(market);
+                Guide.IsTrialMode = true;
+                Main.SelectedRocketId = 0;
+                Main.GameMode = GameMode.NoneSelected;
+            }
+        }
+
+        [Fact]
+        public void TrialSendsRocketFiveAndLivePartyToMarketplace()
+        {
+            Run((game, market) =>
+            {
+                ToRocket(game, 4);
+                Assert.True(Guide.IsTrialMode);
+                game.Press(Keys.Space);
+                Assert.Equal(1, market.Shown);
+                Assert.True(Main.menu.isVisible);
+                Assert.Equal(0, Main.SelectedRocketId);
+
+                ContainerSessionType sessionType = Harness.Get<MenuLiveParty>(Main.menu, "menuLIVEParty").containerSessionType;
+                game.Press(Keys.Down);
+                game.Press(Keys.Space);
+                game.Press(Keys.Space);
+                Assert.Equal(2, market.Shown);
+                game.Press(Keys.Right);
+                game.Press(Keys.Space);
+                Assert.Equal(3, market.Shown);
+                Assert.False(sessionType.isBusyCreatingOrSearching);
+
+                game.Press(Keys.Back);
+                game.Press(Keys.Up);
+                game.Press(Keys.Left);
+                game.Press(Keys.Space);
+                Assert.Equal(3, market.Shown);
+                Assert.False(Main.menu.isVisible);
+                Assert.Equal(3, Main.SelectedRocketId);
+            });
+        }
+
+        [Fact]
+        public void PaidLaunchesRocketFive()
+        {
+            Run((game, market) =>
+            {
+                Guide.IsTrialMode = false;
+                ToRocket(game, 4);
+                game.Press(Keys.Space);
+                Assert.Equal(0, market.Shown);
+                Assert.False(Main.menu.isVisible);
+                Assert.Equal(4, Main.SelectedRocketId);
+                Assert.Equal(4, Harness.Get<int>(Main.Rocket, "iRocketNum"));
+            });
+        }
+    }
+}
