@@ -1,0 +1,222 @@
+using System;
+using System.IO;
+using System.Linq;
+using BRIRIVO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Net;
+using Xunit;
+
+namespace AvatarRockets.Tests
+{
+    public class GameTests : IDisposable
+    {
+        static readonly string Saves = Path.Combine(Harness.Storage, "storage", "AvatarRockets");
+
+        public void Dispose()
+        {
+            Guide.IsTrialMode = true;
+            Main.GameMode = GameMode.NoneSelected;
+            Main.isStartOfNetworkSession = Main.hasGameEnded = false;
+            GameSettings.isSFXEnabled = true;
+            Main.SelectedRocketId = 0;
+            Harness.Hold(Keys.C, false);
+        }
+
+        [Fact]
+        public void FlightCountsDownThrustsRefuelsAndEndsWithScores()
+        {
+            Harness.Play(game =>
+            {
+                game.ToMenu();
+                game.Press(Keys.Space);
+                Assert.False(Main.Rocket.hasTakenOff);
+                Assert.True(game.Until(() => Main.Rocket.hasTakenOff, 600));
+                Harness.Hold(Keys.C, true);
+                Assert.True(game.Until(() => Harness.Get<int>(game, "Height") > 300, 600));
+                Harness.Hold(Keys.C, false);
+                Assert.True(Harness.Get<Sprite>(game, "fuelBar").isVisible);
+                float fuel = Main.Rocket.FuelAmount;
+                Harness.Get<Sprite>(game, "fuel").Position = Main.Rocket.Position + new Vector2(65, 146);
+                game.Frame();
+                Assert.InRange(Main.Rocket.FuelAmount - fuel, 12.5f, 13f);
+                Main.Rocket.FuelAmount = 0;
+                Assert.True(game.Until(() => Main.hasGameEnded, 600));
+                game.Frame();
+                Assert.True(Main.sessionMenu.isVisible);
+                Assert.False(Harness.Get<Sprite>(game, "fuelBar").isVisible);
+                Score attempt = Main.Records.LastAttempt;
+                Assert.Equal(("Tester", Harness.Get<int>(game, "ThisAttemptsMaxHeight")), (attempt.GamerTag, attempt.TopScore));
+                Assert.Equal(attempt.TopScore, Main.Records.SessionBest.TopScore);
+                Assert.True(Main.Records.PersonalBest.TopScore >= attempt.TopScore);
+            });
+        }
+
+        [Fact]
+        public void ScoresAndSettingsAreReadBackAtNextStart()
+        {
+            if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+            int score = 0;
+            Harness.Play(game =>
+            {
+                game.ToMenu();
+                game.Press(Keys.Down, 4);
+                game.Press(Keys.Space);
+                game.Press(Keys.Up, 4);
+                game.Press(Keys.Space);
+                Assert.True(game.Until(() => Main.hasGameEnded, 600));
+                score = Main.Records.LastAttempt.TopScore;
+            });
+            Assert.True(score > 0 && File.Exists(Path.Combine(Saves, "HiScores.xml")) && File.Exists(Path.Combine(Saves, "settings.xml")));
+            GameSettings.isSFXEnabled = true;
+            Harness.Play(game =>
+            {
+                game.ToMenu();
+                Assert.False(GameSettings.isSFXEnabled);
+                Assert.Equal(score, Main.Records.PersonalBest.TopScore);
+                game.Press(Keys.Down, 2);
+                Assert.True(Harness.Get<MenuItem>(Main.menu, "menuTopScores").isSelected);
+                Score top = Main.sessionMenu.TopScores.TopScores[0];
+                Assert.Equal(("Tester", score), (top.GamerTag, top.TopScore));
+            });
+        }
+
+        [Fact]
+        public void RocketPaintSavesLoadsAndFliesRocket13()
+        {
+            Guide.IsTrialMode = false;
+            Harness.Play(game =>
+            {
+                game.ToMenu();
+                game.Press(Keys.Down, 3);
+                game.Press(Keys.Space);
+                Texture2D canvas = Harness.Get<Texture2D>(Main.menu.menuRocketPaint, "rocketAlpha");
+                Color[] before = Pixels(canvas);
+                Harness.Hold(Keys.C, true);
+                game.Frames(5);
+                Harness.Hold(Keys.C, false);
+                Color[] painted = Pixels(canvas);
+                Assert.NotEqual(before, painted);
+                game.Press(Keys.Y);
+                Assert.True(File.Exists(Path.Combine(Saves, "rocketDrawn.rkt")));
+                game.Press(Keys.Back);
+                FENVOLOR.Helpers.GameHelper.StorageDeviceManager.PromptForDevice();
+                Assert.True(game.Until(() => Main.rocketPaintTexture[0] != canvas, 60));
+                game.Press(Keys.Up, 3);
+                game.Press(Keys.Right, 12);
+                game.Press(Keys.Space);
+                Assert.Equal(12, Main.SelectedRocketId);
+                Assert.Same(Main.rocketPaintTexture[0], Main.Rocket.Texture);
+                Assert.Equal(painted, Pixels(Main.Rocket.Texture));
+            });
+        }
+
+        [Fact]
+        public void StarsGameCountsTouchedStarAndSendsIt()
+        {
+            var positions = LevelXML.Load("Content/Level/starLevel.xml").starPositions;
+            Assert.Equal(54, positions.Distinct().Count());
+            Guide.IsTrialMode = false;
+            Harness.Play(game =>
+            {
+                game.ToMenu();
+                using NetworkSession other = HostStarsGame();
+                game.Press(Keys.Down);
+                game.Press(Keys.Left);
+                game.Press(Keys.Space);
+                game.Press(Keys.Space);
+                Assert.True(game.Until(() => { other.Update(); return Main.live.NetworkSession?.RemoteGamers.Count == 1; }, 300));
+                game.Press(Keys.Space);
+                Assert.True(game.Until(() => { other.Update(); return other.RemoteGamers[0].IsReady; }, 300));
+                other.StartGame();
+                Assert.True(game.Until(() => { other.Update(); return Main.star.All(s => s.isVisible); }, 300));
+                Assert.Equal(positions, Main.star.Select(s => s.Position));
+                Main.star[7].Position = Main.Rocket.Position + new Vector2(40, 120);
+                game.Frame();
+                Assert.False(Main.star[7].isVisible);
+                Assert.Equal(1, Main.iStars);
+                Assert.Equal(1, ((LivePlayer)Main.live.NetworkSession.LocalGamers[0].Tag).Stars);
+                Assert.True(game.Until(() => { other.Update(); return Received(other).Contains(1); }, 60));
+            });
+        }
+
+        [Fact]
+        public void MenuPausesResumesOpensCreditsAndExits()
+        {
+            Harness.Play(game =>
+            {
+                bool exited = false;
+                game.Exiting += (s, e) => exited = true;
+                game.ToMenu();
+                game.Press(Keys.Space);
+                Assert.True(game.Until(() => Main.Rocket.hasTakenOff, 600));
+                game.Press(Keys.Enter);
+                Vector2 at = Main.Rocket.Position;
+                game.Frames(10);
+                Assert.True(Main.menu.isVisible && game.isPaused);
+                Assert.Equal(at, Main.Rocket.Position);
+                game.Press(Keys.Back);
+                game.Frame();
+                Assert.False(Main.menu.isVisible || game.isPaused);
+                Assert.NotEqual(at, Main.Rocket.Position);
+                game.Press(Keys.Enter);
+                game.Press(Keys.Down, 5);
+                Assert.True(Harness.Get<MenuItem>(Main.menu, "menuCredits").isSelected);
+                game.Press(Keys.Down);
+                Assert.Equal(MediaState.Playing, Harness.Get<VideoStandIn>(Harness.Get<MenuItem>(Main.menu, "menuExit"), "videoPlayer").State);
+                Assert.False(exited);
+                game.Press(Keys.Space);
+                Assert.True(exited);
+            });
+        }
+
+        static Color[] Pixels(Texture2D texture)
+        {
+            Color[] data = new Color[texture.Width * texture.Height];
+            texture.GetData(data);
+            return data;
+        }
+
+        // The other player: a second profile hosting an open 54 Stars game, as Find Game looks for it.
+        static NetworkSession HostStarsGame()
+        {
+            Environment.SetEnvironmentVariable("GAMERTAG", "Other");
+            SignedInGamer gamer = new SignedInGamer(PlayerIndex.Two);
+            Environment.SetEnvironmentVariable("GAMERTAG", "Tester");
+            NetworkSessionProperties properties = new NetworkSessionProperties();
+            properties[0] = 3;
+            properties[1] = (int)GameMode.Stars;
+            return NetworkSession.EndCreate(NetworkSession.BeginCreate(NetworkSessionType.PlayerMatch, new[] { gamer }, 8, 0, properties, null, null));
+        }
+
+        // The star counts that arrived as sendStar.
+        static int[] Received(NetworkSession session)
+        {
+            PacketReader reader = new PacketReader();
+            return Enumerable.Range(0, 1000).TakeWhile(i => session.LocalGamers[0].IsDataAvailable).Select(i =>
+            {
+                session.LocalGamers[0].ReceiveData(reader, out NetworkGamer sender);
+                return reader.ReadInt32() == (int)LIVE.NetworkState.sendStar ? reader.ReadInt32() : -1;
+            }).ToArray();
+        }
+    }
+
+    static class GameSteps
+    {
+        // Start on the title: controller one's profile, the storage device, then the menu.
+        public static void ToMenu(this Main game)
+        {
+            game.ToTitle();
+            game.Press(Keys.Enter);
+            if (!game.Until(() => !Harness.Get<bool>(game, "isMainMenu"), 300)) throw new TimeoutException("menu");
+        }
+
+        public static void Press(this Main game, Keys key, int times)
+        {
+            for (int i = 0; i < times; i++) game.Press(key);
+        }
+    }
+}
