@@ -61,29 +61,22 @@ namespace AvatarRockets.Tests
         public void StartFindsStorageDeviceTheGameSavesTo()
         {
             string folder = Path.Combine(Harness.Storage, "storage", "AvatarRockets"), settings = Path.Combine(folder, "settings.xml");
-            bool sfx = GameSettings.isSFXEnabled;
-            try
+            Harness.Play(game =>
             {
-                Harness.Play(game =>
-                {
-                    game.ToTitle();
-                    int selected = 0;
-                    GameHelper.StorageDeviceManager.DeviceSelected += (s, e) => selected++;
-                    game.Press(Keys.Enter);
-                    game.Frames(10);
-                    Assert.Equal(1, selected);
-                    Assert.NotNull(GameHelper.StorageDeviceManager.Device);
-                    Assert.Equal(PlayerIndex.One, GameHelper.ControllingPlayer);
-                    Assert.True(Directory.Exists(folder));
-                    File.Delete(settings);
-
-                    for (int i = 0; i < 4; i++) game.Press(Keys.Down);
-                    game.Press(Keys.Space);
-                    Assert.True(File.Exists(settings));
-                    Assert.Equal(!sfx, GameSettings.isSFXEnabled);
-                });
-            }
-            finally { GameSettings.isSFXEnabled = sfx; }
+                game.ToTitle();
+                int selected = 0;
+                GameHelper.StorageDeviceManager.DeviceSelected += (s, e) => selected++;
+                game.Press(Keys.Enter);
+                game.Frames(10);
+                Assert.Equal(1, selected);
+                Assert.NotNull(GameHelper.StorageDeviceManager.Device);
+                Assert.Equal(PlayerIndex.One, GameHelper.ControllingPlayer);
+                Assert.True(Directory.Exists(folder));
+                game.Press(Keys.Down, 4);
+                game.Press(Keys.Space);
+                Assert.True(File.Exists(settings));
+                Assert.False(GameSettings.isSFXEnabled);
+            });
         }
     }
 }

@@ -12,19 +12,9 @@ using Xunit;
 
 namespace AvatarRockets.Tests
 {
-    public class GameTests : IDisposable
+    public class GameTests
     {
         static readonly string Saves = Path.Combine(Harness.Storage, "storage", "AvatarRockets");
-
-        public void Dispose()
-        {
-            Guide.IsTrialMode = true;
-            Main.GameMode = GameMode.NoneSelected;
-            Main.isStartOfNetworkSession = Main.hasGameEnded = false;
-            GameSettings.isSFXEnabled = true;
-            Main.SelectedRocketId = 0;
-            Harness.Hold(Keys.C, false);
-        }
 
         [Fact]
         public void FlightCountsDownThrustsRefuelsAndEndsWithScores()
@@ -58,7 +48,6 @@ namespace AvatarRockets.Tests
         [Fact]
         public void ScoresAndSettingsAreReadBackAtNextStart()
         {
-            if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
             int score = 0;
             Harness.Play(game =>
             {
@@ -71,7 +60,6 @@ namespace AvatarRockets.Tests
                 score = Main.Records.LastAttempt.TopScore;
             });
             Assert.True(score > 0 && File.Exists(Path.Combine(Saves, "HiScores.xml")) && File.Exists(Path.Combine(Saves, "settings.xml")));
-            GameSettings.isSFXEnabled = true;
             Harness.Play(game =>
             {
                 game.ToMenu();
@@ -81,7 +69,7 @@ namespace AvatarRockets.Tests
                 Assert.True(Harness.Get<MenuItem>(Main.menu, "menuTopScores").isSelected);
                 Score top = Main.sessionMenu.TopScores.TopScores[0];
                 Assert.Equal(("Tester", score), (top.GamerTag, top.TopScore));
-            });
+            }, keepSaves: true);
         }
 
         [Fact]
@@ -123,23 +111,23 @@ namespace AvatarRockets.Tests
             Harness.Play(game =>
             {
                 game.ToMenu();
-                using NetworkSession other = HostStarsGame();
+                using Peer other = Peer.Host("Other", 8, 0, 3, (int)GameMode.Stars);
                 game.Press(Keys.Down);
                 game.Press(Keys.Left);
                 game.Press(Keys.Space);
                 game.Press(Keys.Space);
-                Assert.True(game.Until(() => { other.Update(); return Main.live.NetworkSession?.RemoteGamers.Count == 1; }, 300));
+                Assert.True(other.Pump(game, () => Main.live.NetworkSession?.RemoteGamers.Count == 1));
                 game.Press(Keys.Space);
-                Assert.True(game.Until(() => { other.Update(); return other.RemoteGamers[0].IsReady; }, 300));
-                other.StartGame();
-                Assert.True(game.Until(() => { other.Update(); return Main.star.All(s => s.isVisible); }, 300));
+                Assert.True(other.Pump(game, () => other.Session.RemoteGamers[0].IsReady));
+                other.Session.StartGame();
+                Assert.True(other.Pump(game, () => Main.star.All(s => s.isVisible)));
                 Assert.Equal(positions, Main.star.Select(s => s.Position));
                 Main.star[7].Position = Main.Rocket.Position + new Vector2(40, 120);
                 game.Frame();
                 Assert.False(Main.star[7].isVisible);
                 Assert.Equal(1, Main.iStars);
                 Assert.Equal(1, ((LivePlayer)Main.live.NetworkSession.LocalGamers[0].Tag).Stars);
-                Assert.True(game.Until(() => { other.Update(); return Received(other).Contains(1); }, 60));
+                Assert.True(other.Pump(game, () => other.Got.Contains("sendStar 1")));
             });
         }
 
@@ -178,45 +166,6 @@ namespace AvatarRockets.Tests
             Color[] data = new Color[texture.Width * texture.Height];
             texture.GetData(data);
             return data;
-        }
-
-        // The other player: a second profile hosting an open 54 Stars game, as Find Game looks for it.
-        static NetworkSession HostStarsGame()
-        {
-            Environment.SetEnvironmentVariable("GAMERTAG", "Other");
-            SignedInGamer gamer = new SignedInGamer(PlayerIndex.Two);
-            Environment.SetEnvironmentVariable("GAMERTAG", "Tester");
-            NetworkSessionProperties properties = new NetworkSessionProperties();
-            properties[0] = 3;
-            properties[1] = (int)GameMode.Stars;
-            return NetworkSession.EndCreate(NetworkSession.BeginCreate(NetworkSessionType.PlayerMatch, new[] { gamer }, 8, 0, properties, null, null));
-        }
-
-        // The star counts that arrived as sendStar.
-        static int[] Received(NetworkSession session)
-        {
-            PacketReader reader = new PacketReader();
-            return Enumerable.Range(0, 1000).TakeWhile(i => session.LocalGamers[0].IsDataAvailable).Select(i =>
-            {
-                session.LocalGamers[0].ReceiveData(reader, out NetworkGamer sender);
-                return reader.ReadInt32() == (int)LIVE.NetworkState.sendStar ? reader.ReadInt32() : -1;
-            }).ToArray();
-        }
-    }
-
-    static class GameSteps
-    {
-        // Start on the title: controller one's profile, the storage device, then the menu.
-        public static void ToMenu(this Main game)
-        {
-            game.ToTitle();
-            game.Press(Keys.Enter);
-            if (!game.Until(() => !Harness.Get<bool>(game, "isMainMenu"), 300)) throw new TimeoutException("menu");
-        }
-
-        public static void Press(this Main game, Keys key, int times)
-        {
-            for (int i = 0; i < times; i++) game.Press(key);
         }
     }
 }

@@ -6,7 +6,9 @@ using System.Reflection;
 using System.Threading;
 using BRIRIVO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -29,9 +31,15 @@ namespace AvatarRockets.Tests
             new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true, Name = "Game" }.Start();
         }
 
-        // Runs body on the game thread with a fresh Main, disposed after.
-        public static void Play(Action<Main> body)
+        // Runs body on the game thread with a fresh Main, disposed after; a new player's saves unless keepSaves.
+        // The game's statics start as at a program start; the trial is back in force after.
+        public static void Play(Action<Main> body, bool keepSaves = false)
         {
+            if (!keepSaves && Directory.Exists(Storage)) Directory.Delete(Storage, true);
+            GameSettings.isSFXEnabled = GameSettings.isMusicEnabled = GameSettings.isRumbleEnabled = true;
+            Main.GameMode = GameMode.NoneSelected;
+            Main.hasGameEnded = Main.isStartOfNetworkSession = false;
+            Main.SelectedRocketId = 0;
             Exception error = null;
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
@@ -47,6 +55,9 @@ namespace AvatarRockets.Tests
                     finally
                     {
                         try { game?.Dispose(); } catch { }
+                        typeof(NetworkSession).GetField("InviteAccepted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                        HeldKeys?.Clear();
+                        Guide.IsTrialMode = true;
                         done.Set();
                     }
                 });
@@ -76,11 +87,11 @@ namespace AvatarRockets.Tests
             return condition();
         }
 
-        static List<Keys> Keys => (List<Keys>)monoGame.GetType("Microsoft.Xna.Framework.Input.Keyboard").GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        static List<Keys> HeldKeys => (List<Keys>)monoGame.GetType("Microsoft.Xna.Framework.Input.Keyboard").GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
         public static void Hold(Keys key, bool down)
         {
-            if (down) Keys.Add(key); else Keys.RemoveAll(k => k == key);
+            if (down) HeldKeys.Add(key); else HeldKeys.RemoveAll(k => k == key);
         }
 
         // A press is seen on the frame the key goes down; the release frame lets the next press be new.
@@ -107,6 +118,19 @@ namespace AvatarRockets.Tests
         public static void ToTitle(this Main game)
         {
             if (!game.Until(() => Get<bool>(game, "hasLoaded"), 3000)) throw new TimeoutException("loading");
+        }
+
+        // Start on the title: controller one's profile, the storage device, then the menu.
+        public static void ToMenu(this Main game)
+        {
+            game.ToTitle();
+            game.Press(Keys.Enter);
+            if (!game.Until(() => !Get<bool>(game, "isMainMenu"), 300)) throw new TimeoutException("menu");
+        }
+
+        public static void Press(this Main game, Keys key, int times)
+        {
+            for (int i = 0; i < times; i++) game.Press(key);
         }
     }
 }

@@ -18,9 +18,7 @@ namespace AvatarRockets.Tests
         // Start on the title, then d-pad right in Launch to the 0-based rocket.
         static void ToRocket(Main game, int rocket)
         {
-            game.ToTitle();
-            game.Press(Keys.Enter);
-            game.Frames(3);
+            game.ToMenu();
             for (int i = 0; i < rocket; i++) game.Press(Keys.Right);
             Assert.Equal(rocket, Main.menu.menuRestart.iSelectedRocket);
         }
@@ -33,9 +31,6 @@ namespace AvatarRockets.Tests
             finally
             {
                 Trace.Listeners.Remove(market);
-                Guide.IsTrialMode = true;
-                Main.SelectedRocketId = 0;
-                Main.GameMode = GameMode.NoneSelected;
             }
         }
 
