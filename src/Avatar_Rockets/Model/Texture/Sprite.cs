@@ -41,11 +41,11 @@ namespace BRIRIVO
                 if (DrawCentered)
                 {
                     Center = new Vector2((float)Texture.Width / 2.0f, (float)Texture.Height / 2.0f);
-                    spriteBatch.Draw(Texture, new Vector2(Position.X, Position.Y), new Rectangle(0, 0, Texture.Width, Texture.Height), Colour, Rotation, Center, Scale, SpriteEffects.None, 0.0f);
+                    spriteBatch.Draw(Texture, new Vector2(Position.X, Position.Y), new Rectangle(0, 0, Texture.Width, Texture.Height), Color.FromNonPremultiplied(Colour.ToVector4()), Rotation, Center, Scale, SpriteEffects.None, 0.0f);
                 }
                 else
                 {
-                    spriteBatch.Draw(Texture, new Vector2(Position.X + Center.X, Position.Y + Center.Y), new Rectangle(0, 0, Texture.Width, Texture.Height), Colour, Rotation, Center, Scale, SpriteEffects.None, 0.0f);
+                    spriteBatch.Draw(Texture, new Vector2(Position.X + Center.X, Position.Y + Center.Y), new Rectangle(0, 0, Texture.Width, Texture.Height), Color.FromNonPremultiplied(Colour.ToVector4()), Rotation, Center, Scale, SpriteEffects.None, 0.0f);
                 }
 
             }
