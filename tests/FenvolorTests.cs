@@ -60,7 +60,6 @@ namespace AvatarRockets.Tests
         [Fact]
         public void StartFindsStorageDeviceTheGameSavesTo()
         {
-            string folder = Path.Combine(Harness.Storage, "storage", "AvatarRockets"), settings = Path.Combine(folder, "settings.xml");
             Harness.Play(game =>
             {
                 game.ToTitle();
@@ -71,10 +70,10 @@ namespace AvatarRockets.Tests
                 Assert.Equal(1, selected);
                 Assert.NotNull(GameHelper.StorageDeviceManager.Device);
                 Assert.Equal(PlayerIndex.One, GameHelper.ControllingPlayer);
-                Assert.True(Directory.Exists(folder));
+                Assert.True(Directory.Exists(Harness.Saves));
                 game.Press(Keys.Down, 4);
                 game.Press(Keys.Space);
-                Assert.True(File.Exists(settings));
+                Assert.True(File.Exists(Path.Combine(Harness.Saves, "settings.xml")));
                 Assert.False(GameSettings.isSFXEnabled);
             });
         }

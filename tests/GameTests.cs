@@ -14,8 +14,6 @@ namespace AvatarRockets.Tests
 {
     public class GameTests
     {
-        static readonly string Saves = Path.Combine(Harness.Storage, "storage", "AvatarRockets");
-
         [Fact]
         public void FlightCountsDownThrustsRefuelsAndEndsWithScores()
         {
@@ -59,7 +57,7 @@ namespace AvatarRockets.Tests
                 Assert.True(game.Until(() => Main.hasGameEnded, 600));
                 score = Main.Records.LastAttempt.TopScore;
             });
-            Assert.True(score > 0 && File.Exists(Path.Combine(Saves, "HiScores.xml")) && File.Exists(Path.Combine(Saves, "settings.xml")));
+            Assert.True(score > 0 && File.Exists(Path.Combine(Harness.Saves, "HiScores.xml")) && File.Exists(Path.Combine(Harness.Saves, "settings.xml")));
             Harness.Play(game =>
             {
                 game.ToMenu();
@@ -89,7 +87,7 @@ namespace AvatarRockets.Tests
                 Color[] painted = Pixels(canvas);
                 Assert.NotEqual(before, painted);
                 game.Press(Keys.Y);
-                Assert.True(File.Exists(Path.Combine(Saves, "rocketDrawn.rkt")));
+                Assert.True(File.Exists(Path.Combine(Harness.Saves, "rocketDrawn.rkt")));
                 game.Press(Keys.Back);
                 FENVOLOR.Helpers.GameHelper.StorageDeviceManager.PromptForDevice();
                 Assert.True(game.Until(() => Main.rocketPaintTexture[0] != canvas, 60));

@@ -20,6 +20,8 @@ namespace AvatarRockets.Tests
         static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         static readonly Assembly monoGame = typeof(Game).Assembly;
         public static readonly string Storage = Path.Combine(Path.GetTempPath(), "ar-tests-" + Environment.ProcessId);
+        // The game's storage container, where it keeps its files.
+        public static readonly string Saves = Path.Combine(Storage, "storage", "AvatarRockets");
 
         static Harness()
         {
