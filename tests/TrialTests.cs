@@ -1,4 +1,6 @@
-using System.Diagnostics;
+using System;
+using System.IO;
+using System.Linq;
 using BRIRIVO;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -8,11 +10,10 @@ namespace AvatarRockets.Tests
 {
     public class TrialTests
     {
-        class Marketplace : TraceListener
+        // What the Guide stand-in prints to the console.
+        class Marketplace : StringWriter
         {
-            public int Shown;
-            public override void Write(string message) { }
-            public override void WriteLine(string message) { if (message.StartsWith("Guide: marketplace")) Shown++; }
+            public int Shown => ToString().Split(NewLine).Count(line => line.StartsWith("Guide: marketplace"));
         }
 
         // Start on the title, then d-pad right in Launch to the 0-based rocket.
@@ -26,11 +27,12 @@ namespace AvatarRockets.Tests
         static void Run(System.Action<Main, Marketplace> body)
         {
             Marketplace market = new Marketplace();
-            Trace.Listeners.Add(market);
+            TextWriter console = Console.Out;
+            Console.SetOut(market);
             try { Harness.Play(game => body(game, market)); }
             finally
             {
-                Trace.Listeners.Remove(market);
+                Console.SetOut(console);
             }
         }
 

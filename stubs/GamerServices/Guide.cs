@@ -1,7 +1,6 @@
-// Stands in for XNA's Guide: no Xbox Guide screens here; each writes to the trace what it would show and completes at once.
+// Stands in for XNA's Guide: no Xbox Guide screens here; each prints to the console what it would show and completes at once.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework.Storage;
 
@@ -70,7 +69,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         static IAsyncResult Show(string screen, AsyncCallback callback, object state)
         {
-            Trace.WriteLine("Guide: " + screen);
+            Console.WriteLine("Guide: " + screen);
             TaskCompletionSource<object> done = new TaskCompletionSource<object>(state);
             done.SetResult(null);
             if (callback != null) callback(done.Task);
