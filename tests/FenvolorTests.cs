@@ -1,8 +1,5 @@
-using System.IO;
 using System.Linq;
-using BRIRIVO;
 using FENVOLOR;
-using FENVOLOR.Helpers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -54,27 +51,6 @@ namespace AvatarRockets.Tests
                 Assert.False(onTwo);
                 Assert.True(input.CurrentGamePadStates[0].IsButtonDown(Buttons.A));
                 Assert.False(input.IsNewButtonPress(Buttons.A, null));
-            });
-        }
-
-        [Fact]
-        public void StartFindsStorageDeviceTheGameSavesTo()
-        {
-            Harness.Play(game =>
-            {
-                game.ToTitle();
-                int selected = 0;
-                GameHelper.StorageDeviceManager.DeviceSelected += (s, e) => selected++;
-                game.Press(Keys.Enter);
-                game.Frames(10);
-                Assert.Equal(1, selected);
-                Assert.NotNull(GameHelper.StorageDeviceManager.Device);
-                Assert.Equal(PlayerIndex.One, GameHelper.ControllingPlayer);
-                Assert.True(Directory.Exists(Harness.Saves));
-                game.Press(Keys.Down, 4);
-                game.Press(Keys.Space);
-                Assert.True(File.Exists(Path.Combine(Harness.Saves, "settings.xml")));
-                Assert.False(GameSettings.isSFXEnabled);
             });
         }
     }

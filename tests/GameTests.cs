@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BRIRIVO;
+using FENVOLOR.Helpers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -49,7 +50,14 @@ namespace AvatarRockets.Tests
             int score = 0;
             Harness.Play(game =>
             {
+                game.ToTitle();
+                int selected = 0;
+                GameHelper.StorageDeviceManager.DeviceSelected += (s, e) => selected++;
                 game.ToMenu();
+                Assert.Equal(1, selected);
+                Assert.NotNull(GameHelper.StorageDeviceManager.Device);
+                Assert.Equal(PlayerIndex.One, GameHelper.ControllingPlayer);
+                Assert.True(Directory.Exists(Harness.Saves));
                 game.Press(Keys.Down, 4);
                 game.Press(Keys.Space);
                 game.Press(Keys.Up, 4);
