@@ -81,6 +81,7 @@ namespace AvatarRockets.Tests
         [Fact]
         public void RocketPaintSavesLoadsAndFliesRocket13()
         {
+            Color[] painted = null;
             Guide.IsTrialMode = false;
             Harness.Play(game =>
             {
@@ -92,20 +93,21 @@ namespace AvatarRockets.Tests
                 Harness.Hold(Keys.C, true);
                 game.Frames(5);
                 Harness.Hold(Keys.C, false);
-                Color[] painted = Pixels(canvas);
+                painted = Pixels(canvas);
                 Assert.NotEqual(before, painted);
                 game.Press(Keys.Y);
                 Assert.True(File.Exists(Path.Combine(Harness.Saves, "rocketDrawn.rkt")));
-                game.Press(Keys.Back);
-                FENVOLOR.Helpers.GameHelper.StorageDeviceManager.PromptForDevice();
-                Assert.True(game.Until(() => Main.rocketPaintTexture[0] != canvas, 60));
-                game.Press(Keys.Up, 3);
+            });
+            Guide.IsTrialMode = false;
+            Harness.Play(game =>
+            {
+                game.ToMenu();
                 game.Press(Keys.Right, 12);
                 game.Press(Keys.Space);
                 Assert.Equal(12, Main.SelectedRocketId);
                 Assert.Same(Main.rocketPaintTexture[0], Main.Rocket.Texture);
                 Assert.Equal(painted, Pixels(Main.Rocket.Texture));
-            });
+            }, keepSaves: true);
         }
 
         [Fact]
