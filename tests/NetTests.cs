@@ -22,7 +22,9 @@ namespace AvatarRockets.Tests
                 using Peer dev = Peer.Host("HostPlayer01", 31, 0, 1, -1);
                 game.Press(Keys.Enter);
                 Assert.True(dev.Pump(game, () => dev.Got.Contains("version 1") && !Harness.Get<bool>(game, "isMainMenu")));
+                Main.sessionMenu.TopScores.IsHighScore(new Score("Tester", 700));
                 Main.sessionMenu.TopScores.IsHighScore(new Score("Tester", 777)); // a kept score (sends nothing)
+                Assert.Equal(777, Main.sessionMenu.TopScores.TopScores.Single(s => s.GamerTag == "Tester").TopScore);
                 dev.Send(LIVE.NetworkState.sendScores, "HostPlayer01", 4321);
                 dev.Send(LIVE.NetworkState.requestAllScores);
                 Assert.True(dev.Pump(game, () => dev.Got.Contains("sendScores Tester 777") && Main.live.NetworkSession?.LocalGamers[0].IsHost == true));
@@ -54,6 +56,8 @@ namespace AvatarRockets.Tests
 
                 using Peer other = Peer.Join(game, "Other", 3, (int)GameMode.Stars);
                 Assert.True(other.Pump(game, () => Main.live.NetworkSession.AllGamers.Count == 2));
+                other.Send(LIVE.NetworkState.version, Main.Version); // as an invited joiner: the host's points come in a packet of their own
+                Assert.True(other.Pump(game, () => other.Got.Contains("sendScore Tester 0")));
                 game.Press(Keys.Space);
                 other.Session.LocalGamers[0].IsReady = true;
                 Assert.True(other.Pump(game, () => other.Session.SessionState == NetworkSessionState.Playing));

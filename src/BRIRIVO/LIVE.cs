@@ -353,6 +353,7 @@ namespace BRIRIVO
                                 System.Diagnostics.Trace.WriteLine("Sent Request");
 
                                 packetWriter.Write((int)NetworkState.requestAllScores);
+                                gamer.SendData(Main.live.PacketWriter, SendDataOptions.Reliable, remoteGamer);
                                 if (gamer.Tag is LivePlayer)
                                 {
                                     System.Diagnostics.Trace.WriteLine("TAG");
@@ -360,10 +361,9 @@ namespace BRIRIVO
                                     packetWriter.Write((gamer.Tag as LivePlayer).Gamer);
                                     packetWriter.Write((gamer.Tag as LivePlayer).Score);
                                     Message = "Sent the score: " + (gamer.Tag as LivePlayer).Gamer;
-
+                                    gamer.SendData(Main.live.PacketWriter, SendDataOptions.Reliable, remoteGamer);
                                 }
 
-                                gamer.SendData(Main.live.PacketWriter, SendDataOptions.Reliable, remoteGamer);
                                 System.Diagnostics.Trace.WriteLine("Sent Scores");
                             }
                             break;
@@ -439,6 +439,7 @@ namespace BRIRIVO
                         case NetworkState.sendStar:
                             {
                                 LivePlayer l = remoteGamer.Tag as LivePlayer;
+                                if (l == null) break;
                                 l.Stars = packetReader.ReadInt32();
 
                             }
@@ -450,7 +451,7 @@ namespace BRIRIVO
                                 foreach (NetworkGamer nGamer in networkSession.AllGamers)
                                 {
                                     LivePlayer p = nGamer.Tag as LivePlayer;
-                                    if (p.Gamer == gamertag)
+                                    if (p != null && p.Gamer == gamertag)
                                     {
                                         p.Score = score;
                                     }
@@ -461,6 +462,7 @@ namespace BRIRIVO
                         case NetworkState.sentTotalHeight:
                             {
                                 LivePlayer l = remoteGamer.Tag as LivePlayer;
+                                if (l == null) break;
                                 l.TotalHeight = packetReader.ReadInt32();
                                 l.MaxHeight = packetReader.ReadInt32();
 
@@ -470,12 +472,14 @@ namespace BRIRIVO
                             {
                                 LivePlayer p = remoteGamer.Tag as LivePlayer;
 
+                                if (p == null) break;
                                 p.AvatarDescription = packetReader.ReadBytes(1021);
                             }
                             break;
                         case NetworkState.reset:
                             {
                                 LivePlayer l = remoteGamer.Tag as LivePlayer;
+                                if (l == null) break;
                                 l.Attempts = packetReader.ReadInt32();
                                 l.MaxHeight = packetReader.ReadInt32();
                                 l.Stars = packetReader.ReadInt32();

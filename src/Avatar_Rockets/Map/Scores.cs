@@ -228,7 +228,9 @@ namespace BRIRIVO
             {
                 //Convert in a more friendly form
                 List<Score> tmp = this.worldTop.OrderByDescending(pet => pet.TopScore).ToList();
-                tmp.Add(new Score(score));
+                tmp.RemoveAll(x => x.GamerTag == score.GamerTag && x.TopScore < score.TopScore);
+                if (!tmp.Any(x => x.GamerTag == score.GamerTag))
+                    tmp.Add(new Score(score));
 
                 //Sort our scores in the required order
                 var s = tmp.OrderByDescending(l => l.TopScore)
