@@ -98,7 +98,7 @@ namespace BRIRIVO
                                 return;
                             }
                             
-                            if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
+                            if (GameHelper.ValidGamerProfileSignIn() && Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
                             {
                                 // The player is correctly signed-in and has privs
                                 if (!Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsGuest)
@@ -167,7 +167,7 @@ namespace BRIRIVO
                                 return;
                             }
 
-                            if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
+                            if (GameHelper.ValidGamerProfileSignIn() && Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
                             {
                                 // The player is correctly signed-in and has privs
                                 if (!Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsGuest)
@@ -244,7 +244,7 @@ namespace BRIRIVO
         {
             if (!Guide.IsVisible)
             {
-                if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
+                if (GameHelper.ValidGamerProfileSignIn() && Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
                 {
                     Guide.ShowMarketplace(GameHelper.ControllingPlayer.Value);
                 }

@@ -100,7 +100,7 @@ namespace BRIRIVO
 
                 if (Main.onceOnly)
                 {
-                    if (GameHelper.StorageDeviceManager.Device.FreeSpace < 1000000)
+                    if (GameHelper.StorageDeviceManager.Device != null && GameHelper.StorageDeviceManager.Device.FreeSpace < 1000000)
                         return;
                            
                     GameHelper.StorageDeviceManager.PlayerToPrompt = GameHelper.ControllingPlayer.Value;
