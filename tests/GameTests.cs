@@ -4,6 +4,7 @@ using System.Linq;
 using BRIRIVO;
 using FENVOLOR.Helpers;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -20,6 +21,11 @@ namespace AvatarRockets.Tests
         {
             Harness.Play(game =>
             {
+                game.ToTitle();
+                Chopper chopper = Harness.Get<Chopper>(game, "chopper");
+                chopper.Position = new Vector2(600, 100); // just left of centre: still heard
+                game.Frame();
+                Assert.True(Harness.Get<SoundEffectInstance>(chopper, "sfxInstance").Volume > 0.05f);
                 game.ToMenu();
                 game.Press(Keys.Space);
                 Assert.False(Main.Rocket.hasTakenOff);
@@ -95,6 +101,11 @@ namespace AvatarRockets.Tests
                 Harness.Hold(Keys.C, false);
                 painted = Pixels(canvas);
                 Assert.NotEqual(before, painted);
+                string file = Path.Combine(Harness.Saves, "rocketDrawn.rkt");
+                Directory.CreateDirectory(file); // the file can't be made: not saved
+                game.Press(Keys.Y);
+                Assert.False(Harness.Get<bool>(Main.menu.menuRocketPaint, "saved"));
+                Directory.Delete(file);
                 game.Press(Keys.Y);
                 Assert.True(File.Exists(Path.Combine(Harness.Saves, "rocketDrawn.rkt")));
             });

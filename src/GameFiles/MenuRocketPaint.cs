@@ -1064,6 +1064,8 @@ namespace BRIRIVO
 
                     Trace.WriteLine("Saved Succesfully : " + DateTime.Now.TimeOfDay);
 
+                    saved = true;
+
                 }
                 catch (Exception e)
                 {
@@ -1075,10 +1077,6 @@ namespace BRIRIVO
                 container.Dispose();
 
                 container = null;
-
-
-
-                saved = true;
 
 
 

@@ -23,7 +23,7 @@ namespace BRIRIVO
             }
             else
             {
-                PanSpeed = MathHelper.SmoothStep(1, 0, (position.X + 640) / (left + 640));
+                PanSpeed = MathHelper.SmoothStep(1, 0, (640 - position.X) / (640 - left));
             }
             if (PanSpeed > 1)
                 PanSpeed = 1;
