@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BRIRIVO;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -65,6 +66,15 @@ namespace AvatarRockets.Tests
                 Assert.Equal(3, market.Shown);
                 Assert.False(Main.menu.isVisible);
                 Assert.Equal(3, Main.SelectedRocketId);
+
+                bool exited = false;
+                game.Exiting += (s, e) => exited = true;
+                typeof(Main).GetField("showPurchase", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, true); // as the trial's timer does
+                game.Press(Keys.Space);
+                game.Press(Keys.Space);
+                Assert.Equal(4, market.Shown);
+                game.Press(Keys.Back); // the purchase was not made: B still exits
+                Assert.True(exited);
             });
         }
 

@@ -1371,7 +1371,8 @@ namespace BRIRIVO
                             {
                                 GameHelper.Purchase();
                             }
-                            iPurchaseFrame++;
+                            else
+                                iPurchaseFrame++;
                             
                         }
                         if (inputState.IsNewButtonPress(Buttons.B, GameHelper.ControllingPlayer))
