@@ -446,15 +446,15 @@ namespace BRIRIVO
                         FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
                         XmlSerializer formatter = new XmlSerializer(typeof(HiScores));
 
-                        HiScores hiScres = (HiScores)formatter.Deserialize(fileStream);
+                        HiScores hiScores = (HiScores)formatter.Deserialize(fileStream);
 
-                        if (hiScres.TopScores != null)
+                        if (hiScores.TopScores != null)
                         {
-                            sessionMenu.TopScores.TopScores = hiScres.TopScores.ToArray();
+                            sessionMenu.TopScores.TopScores = hiScores.TopScores.ToArray();
                         }
 
-                        Records = hiScres.Records;
-                        hiScres.Records.FriendsRecord = new Score("", 0);
+                        Records = hiScores.Records;
+                        hiScores.Records.FriendsRecord = new Score("", 0);
 
                         if (Records.PersonalBest.GamerTag != Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag)
                         {
@@ -470,31 +470,31 @@ namespace BRIRIVO
                             }
                         }
 
-                        for (int i2 = 0; i2 < sessionMenu.TopScores.TopScores.Count(); i2++)
+                        for (int i = 0; i < sessionMenu.TopScores.TopScores.Count(); i++)
                         {
-                            sessionMenu.UpdateHiScore(sessionMenu.TopScores.TopScores[i2]);
+                            sessionMenu.UpdateHiScore(sessionMenu.TopScores.TopScores[i]);
 
-                            if (sessionMenu.TopScores.TopScores[i2].GamerTag == Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag)
+                            if (sessionMenu.TopScores.TopScores[i].GamerTag == Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag)
                             {
-                                if (Records.PersonalBest.TopScore < sessionMenu.TopScores.TopScores[i2].TopScore)
+                                if (Records.PersonalBest.TopScore < sessionMenu.TopScores.TopScores[i].TopScore)
                                 {
-                                    Records.PersonalBest = new Score(Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, sessionMenu.TopScores.TopScores[i2].TopScore);
+                                    Records.PersonalBest = new Score(Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, sessionMenu.TopScores.TopScores[i].TopScore);
                                 }
 
                                 if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
                                 {
                                     foreach (var f in friends)
                                     {
-                                        if (f.Gamertag == sessionMenu.TopScores.TopScores[i2].GamerTag)
+                                        if (f.Gamertag == sessionMenu.TopScores.TopScores[i].GamerTag)
                                         {
-                                            if (Records.FriendsRecord.TopScore < sessionMenu.TopScores.TopScores[i2].TopScore)
+                                            if (Records.FriendsRecord.TopScore < sessionMenu.TopScores.TopScores[i].TopScore)
                                             {
-                                                Records.FriendsRecord = new Score(sessionMenu.TopScores.TopScores[i2].GamerTag, sessionMenu.TopScores.TopScores[i2].TopScore);
+                                                Records.FriendsRecord = new Score(sessionMenu.TopScores.TopScores[i].GamerTag, sessionMenu.TopScores.TopScores[i].TopScore);
                                             }
                                         }
                                     }
 
-                                    if (Records.FriendsRecord.TopScore < sessionMenu.TopScores.TopScores[i2].TopScore)
+                                    if (Records.FriendsRecord.TopScore < sessionMenu.TopScores.TopScores[i].TopScore)
                                     {
                                         Records.FriendsRecord = new Score(Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, Height);
                                     }
@@ -564,11 +564,11 @@ namespace BRIRIVO
                     FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
                     XmlSerializer formatter = new XmlSerializer(typeof(HiScores));
 
-                    HiScores hiScres = (HiScores)formatter.Deserialize(fileStream);
+                    HiScores hiScores = (HiScores)formatter.Deserialize(fileStream);
 
-                    if (hiScres.TopScores != null)
+                    if (hiScores.TopScores != null)
                     {
-                        foreach (Score s in hiScres.TopScores.ToArray())
+                        foreach (Score s in hiScores.TopScores.ToArray())
                         {
                             sessionMenu.UpdateHiScore(s);
                         }

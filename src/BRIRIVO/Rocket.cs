@@ -494,9 +494,9 @@ namespace BRIRIVO
 
         private void UpdateMatrix(ref Vector2 origin, float radians)
         {
-            Vector3 pivisPointA = new Vector3(origin, 0);
+            Vector3 pivotPoint = new Vector3(origin, 0);
 
-            RotationMatrix = Matrix.CreateTranslation(-pivisPointA) * Matrix.CreateRotationZ(radians) * Matrix.CreateTranslation(pivisPointA);
+            RotationMatrix = Matrix.CreateTranslation(-pivotPoint) * Matrix.CreateRotationZ(radians) * Matrix.CreateTranslation(pivotPoint);
         }
 
         private static void RotatePoints(ref Vector2 origin, float radians, ref Vector2 Vector)
@@ -616,22 +616,22 @@ namespace BRIRIVO
 
             if (isVisible)
             {
-                bool displaySFT = false;
+                bool isLeftRocketType = false;
 
                 try
                 {
                     if (Main.SelectedRocketId % 2 == 0)
                     {
-                        displaySFT = true;
+                        isLeftRocketType = true;
                     }
                     else
                     {
-                        displaySFT = false;
+                        isLeftRocketType = false;
                     }
                 }
                 catch
                 {
-                    displaySFT = true;
+                    isLeftRocketType = true;
                 }
 
                 spriteBatch.Draw(flames[iFrame],
@@ -650,7 +650,7 @@ namespace BRIRIVO
 
                 if (avatar2D.renderTarget != null)
                 {
-                    if (displaySFT)
+                    if (isLeftRocketType)
                     {
                         spriteBatch.Draw(avatar2D.renderTarget.GetTexture(),
                         new Vector2(Position.X + 128 + shake.X - 30, StartPosition.Y + 72 + shake.Y + 47), // Posiotion
@@ -733,7 +733,7 @@ namespace BRIRIVO
 
                 if (glowEnabled)
                 {
-                    if (displaySFT)
+                    if (isLeftRocketType)
                     {
                         spriteBatch.Draw(glow, new Vector2(Position.X + Center.X + shake.X - 17, StartPosition.Y + Center.Y + shake.Y - 148), Color.Red);
                     }

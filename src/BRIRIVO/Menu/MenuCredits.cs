@@ -62,8 +62,8 @@ namespace BRIRIVO
         #region Fields
 
         Texture2D about;
-        CreditsAvatar talsatra;
-        CreditsAvatar pridaVo;
+        CreditsAvatar creditsAvatarOne;
+        CreditsAvatar creditsAvatarTwo;
 
         #endregion
 
@@ -73,12 +73,12 @@ namespace BRIRIVO
 	    {
             about = game.Content.Load<Texture2D>("Menu/Credits");
 
-            talsatra = new CreditsAvatar(LoadAvatar("Content/Menu/CreditsAvatarOne.txt").Description,
+            creditsAvatarOne = new CreditsAvatar(LoadAvatar("Content/Menu/CreditsAvatarOne.txt").Description,
                 AvatarAnimationPreset.MaleIdleShiftWeight);
-            talsatra.Position = new Vector3(1.56f, 0.2f, -1);
+            creditsAvatarOne.Position = new Vector3(1.56f, 0.2f, -1);
 
-            pridaVo = new CreditsAvatar(LoadAvatar("Content/Menu/CreditsAvatarTwo.txt").Description, AvatarAnimationPreset.Stand3);
-            pridaVo.Position = new Vector3(-1.2f, 0.2f, -1);
+            creditsAvatarTwo = new CreditsAvatar(LoadAvatar("Content/Menu/CreditsAvatarTwo.txt").Description, AvatarAnimationPreset.Stand3);
+            creditsAvatarTwo.Position = new Vector3(-1.2f, 0.2f, -1);
         }
 
         public AvatarDescription LoadAvatar(string filename)
@@ -122,8 +122,8 @@ namespace BRIRIVO
 
         public override void Update(GameTime gameTime, InputState input)
         {
-            talsatra.Update();
-            pridaVo.Update();
+            creditsAvatarOne.Update();
+            creditsAvatarTwo.Update();
 
             // Pass update to base class
             base.Update(gameTime, input);
@@ -139,8 +139,8 @@ namespace BRIRIVO
 
                 GameHelper.Enable3DDrawing(Main.Graphics.GraphicsDevice);
 
-                talsatra.Draw(gameTime);
-                pridaVo.Draw(gameTime);
+                creditsAvatarOne.Draw(gameTime);
+                creditsAvatarTwo.Draw(gameTime);
 
                 spriteBatch.Begin();
             }

@@ -172,8 +172,8 @@ namespace BRIRIVO
                 }
                 else
                 {
-                    Vector2 rightRocket = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-10, 10) / 10);
-                    Vector2 flamePos = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-1, 1));
+                    Vector2 rocketShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-10, 10) / 10);
+                    Vector2 flameShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-1, 1));
 
                     switch (iSelectedRocket)
                     {
@@ -181,15 +181,15 @@ namespace BRIRIVO
                         case 4:
                         case 8:
                         case 12:
-                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 198 + flamePos.X, position.Y + 260 + flamePos.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
+                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 198 + flameShake.X, position.Y + 260 + flameShake.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
                                 Color.White, 0f, new Vector2(49, 15), .5f, SpriteEffects.None, 0f);
 
-                            spriteBatch.Draw(rocketsAlpha[0 + (iPage * 4)], new Vector2(position.X + 70 + (rockets[0].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rocketsAlpha[0 + (iPage * 4)], new Vector2(position.X + 70 + (rockets[0].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[1 + (iPage * 4)], new Vector2(position.X + 200 + (rockets[1].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[2 + (iPage * 4)], new Vector2(position.X + 330 + (rockets[2].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[3 + (iPage * 4)], new Vector2(position.X + 460 + (rockets[3].Width / 2), position.Y), Color.White);
 
-                            spriteBatch.Draw(rockets[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rockets[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             spriteBatch.Draw(rockets[1+(iPage*4)], new Vector2(position.X + 200 + (rockets[1].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rockets[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rockets[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2), position.Y), Color.White);
@@ -199,16 +199,16 @@ namespace BRIRIVO
                         case 5:
                         case 9:
                         case 13:
-                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 332 + flamePos.X, position.Y + 260 + flamePos.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
+                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 332 + flameShake.X, position.Y + 260 + flameShake.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
                                 Color.White, 0f, new Vector2(49, 15), .5f, SpriteEffects.None, 0f);
 
                             spriteBatch.Draw(rocketsAlpha[0 + (iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2), position.Y), Color.White);
-                            spriteBatch.Draw(rocketsAlpha[1 + (iPage * 4)], new Vector2(position.X + 200 + (rockets[1].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rocketsAlpha[1 + (iPage * 4)], new Vector2(position.X + 200 + (rockets[1].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2), position.Y), Color.White);
 
                             spriteBatch.Draw(rockets[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2), position.Y), Color.White);
-                            spriteBatch.Draw(rockets[1+(iPage*4)], new Vector2(position.X + 200 + (rockets[1].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rockets[1+(iPage*4)], new Vector2(position.X + 200 + (rockets[1].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             spriteBatch.Draw(rockets[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rockets[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2), position.Y), Color.White);
 
@@ -217,33 +217,33 @@ namespace BRIRIVO
                         case 6:
                         case 10:
                         case 14:
-                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 454 + flamePos.X, position.Y + 260 + flamePos.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
+                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 454 + flameShake.X, position.Y + 260 + flameShake.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
                                 Color.White, 0f, new Vector2(49, 15), .5f, SpriteEffects.None, 0f);
                             spriteBatch.Draw(rocketsAlpha[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[1+(iPage*4) ], new Vector2(position.X + 200 + (rockets[1].Width / 2), position.Y), Color.White);
-                            spriteBatch.Draw(rocketsAlpha[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rocketsAlpha[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2), position.Y), Color.White);
 
                             spriteBatch.Draw(rockets[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rockets[1+(iPage*4)], new Vector2(position.X + 200 + (rockets[1].Width / 2), position.Y), Color.White);
-                            spriteBatch.Draw(rockets[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rockets[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             spriteBatch.Draw(rockets[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2), position.Y), Color.White);
                             break;
                         case 3:
                         case 7:
                         case 11:
                         case 15:
-                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 592 + flamePos.X, position.Y + 260 + flamePos.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
+                            spriteBatch.Draw(flames[iFrame], new Vector2(position.X + 592 + flameShake.X, position.Y + 260 + flameShake.Y), new Rectangle(0, 0, flames[iFrame].Width, flames[iFrame].Height),
                                 Color.White, 0f, new Vector2(49, 15), .5f, SpriteEffects.None, 0f);
                             spriteBatch.Draw(rocketsAlpha[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[1+(iPage*4) ], new Vector2(position.X + 200 + (rockets[1].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rocketsAlpha[2+(iPage*4) ], new Vector2(position.X + 330 + (rockets[2].Width / 2), position.Y), Color.White);
-                            spriteBatch.Draw(rocketsAlpha[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rocketsAlpha[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             
                             spriteBatch.Draw(rockets[0+(iPage*4)], new Vector2(position.X + 70 + (rockets[0].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rockets[1+(iPage*4)], new Vector2(position.X + 200 + (rockets[1].Width / 2), position.Y), Color.White);
                             spriteBatch.Draw(rockets[2+(iPage*4)], new Vector2(position.X + 330 + (rockets[2].Width / 2), position.Y), Color.White);
-                            spriteBatch.Draw(rockets[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2) + rightRocket.X, position.Y + rightRocket.Y), Color.White);
+                            spriteBatch.Draw(rockets[3+(iPage*4)], new Vector2(position.X + 460 + (rockets[3].Width / 2) + rocketShake.X, position.Y + rocketShake.Y), Color.White);
                             break;
                     }
                     buttonY.Draw(gameTime, spriteBatch, "  Show Controls", new Vector2(position.X + 160, position.Y + 325));

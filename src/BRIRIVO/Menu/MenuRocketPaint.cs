@@ -1170,11 +1170,11 @@ namespace BRIRIVO
 
                                  FileMode.Open, FileAccess.Read);
 
-            BinaryReader bwSourceFile = new BinaryReader(fsSourceFile);
+            BinaryReader brSourceFile = new BinaryReader(fsSourceFile);
 
-            byte[] bData = bwSourceFile.ReadBytes((int)(fsSourceFile.Length));
+            byte[] bData = brSourceFile.ReadBytes((int)(fsSourceFile.Length));
 
-            bwSourceFile.Close();
+            brSourceFile.Close();
 
             fsSourceFile.Close();
 

@@ -100,7 +100,7 @@ namespace BRIRIVO
                 {
                     foreach (var v in Main.sessionMenu.TopScores.TopScores)
                     {
-                        int topScores = (count - 5) * 35;
+                        int scrollRange = (count - 5) * 35;
                         Color c = Color.Black;
                         if (v.GamerTag == "Empty")
                             c = Color.Gray;
@@ -108,14 +108,14 @@ namespace BRIRIVO
                         if (v.GamerTag == ((Gamer)SignedInGamer.SignedInGamers[GameHelper.ControllingPlayer.Value]).Gamertag)
                             c = Color.Red;
 
-                        if (position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r) > 250 && position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r) < 480)
+                        if (position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) > 250 && position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) < 480)
                         {
                             // draw position on leaderboard
-                            spriteBatch.DrawString(smallFont, (i + 1).ToString(), new Vector2(position.X + 115 - smallFont.MeasureString((i + 1).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r)), c);
+                            spriteBatch.DrawString(smallFont, (i + 1).ToString(), new Vector2(position.X + 115 - smallFont.MeasureString((i + 1).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r)), c);
                             // draw gamer's name
-                            spriteBatch.DrawString(smallFont, v.GamerTag, new Vector2(position.X + 220, position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r)), c);
+                            spriteBatch.DrawString(smallFont, v.GamerTag, new Vector2(position.X + 220, position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r)), c);
                             // draw gamer's top score centered in its column
-                            spriteBatch.DrawString(smallFont, v.TopScore.ToString(), new Vector2(position.X + 585 - smallFont.MeasureString((v.TopScore).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r)), c);
+                            spriteBatch.DrawString(smallFont, v.TopScore.ToString(), new Vector2(position.X + 585 - smallFont.MeasureString((v.TopScore).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r)), c);
                         }
                         i++;
                     }
@@ -125,7 +125,7 @@ namespace BRIRIVO
                 {
                     foreach (var v in Main.sessionMenu.TopScores.TopFriendScores)
                     {
-                        int topScores = (count - 5) * 35;
+                        int scrollRange = (count - 5) * 35;
                         Color c = Color.Black;
                         if (v.GamerTag == "Empty")
                             c = Color.Gray;
@@ -133,14 +133,14 @@ namespace BRIRIVO
                         if (v.GamerTag == ((Gamer)SignedInGamer.SignedInGamers[GameHelper.ControllingPlayer.Value]).Gamertag)
                             c = Color.Red;
 
-                        if (position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r) > 250 && position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r) < 480)
+                        if (position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) > 250 && position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) < 480)
                         {
                             // draw position on leaderboard
-                            spriteBatch.DrawString(smallFont, (i + 1).ToString(), new Vector2(position.X + 115 - smallFont.MeasureString((i + 1).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r)), c);
+                            spriteBatch.DrawString(smallFont, (i + 1).ToString(), new Vector2(position.X + 115 - smallFont.MeasureString((i + 1).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r)), c);
                             // draw gamer's name
-                            spriteBatch.DrawString(smallFont, v.GamerTag, new Vector2(position.X + 220, position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r)), c);
+                            spriteBatch.DrawString(smallFont, v.GamerTag, new Vector2(position.X + 220, position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r)), c);
                             // draw gamer's top score centered in its column
-                            spriteBatch.DrawString(smallFont, v.TopScore.ToString(), new Vector2(position.X + 585 - smallFont.MeasureString((v.TopScore).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, topScores, r)), c);
+                            spriteBatch.DrawString(smallFont, v.TopScore.ToString(), new Vector2(position.X + 585 - smallFont.MeasureString((v.TopScore).ToString()).X / 2, position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r)), c);
                         }
                         i++;
                     }
