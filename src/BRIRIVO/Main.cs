@@ -701,7 +701,7 @@ namespace BRIRIVO
             explosion.Kaboom.isVisible = true;
             explosion.Kaboom.LifeSpan = 1.3f;
 
-            if (GameSettings.isSFXEnabled) sfxExplosion.Play(0.5f, 0, -1f + ((float)Rocket.Position.X / 1280f) * 2f);
+            if (GameSettings.isSFXEnabled) sfxExplosion.Play(0.5f, 0, -1f + (Rocket.Position.X / 1280f) * 2f);
         }
 
         private void EndBestOfFiveAttempt()

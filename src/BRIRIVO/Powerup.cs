@@ -60,7 +60,7 @@ namespace BRIRIVO
                     
                     if(GameSettings.isSFXEnabled)
                     {
-                        sfxFuelPickupInstance.Pan = -1 + ((float)this.Position.X / 1280.0f * 2.0f);
+                        sfxFuelPickupInstance.Pan = -1 + (this.Position.X / 1280.0f * 2.0f);
                         sfxFuelPickupInstance.Play();
                     }
 
@@ -70,7 +70,7 @@ namespace BRIRIVO
                 }
             }
 
-            this.Center = new Vector2((float)(Texture.Width / 2), (float)(Texture.Height / 2));
+            this.Center = new Vector2(Texture.Width / 2, Texture.Height / 2);
             UpdatePulse(gameTime);
             base.Update(gameTime);
         }

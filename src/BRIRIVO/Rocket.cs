@@ -644,7 +644,7 @@ namespace BRIRIVO
                                0, // Sprite Effects None
                               0); // Layer Depth
 
-                Colour = new Color(new Vector4(this.Colour.A, this.Colour.G, this.Colour.B, (float)this.Alpha));
+                Colour = new Color(new Vector4(this.Colour.A, this.Colour.G, this.Colour.B, this.Alpha));
 
                 Center = new Vector2(Texture.Width / 2.0f, Texture.Height / 2.0f);
 

@@ -21,7 +21,7 @@ namespace BRIRIVO
                 Colour = new Color(Colour.R, Colour.G, Colour.B, Alpha);
                 if (DrawCentered)
                 {
-                    Center = new Vector2((float)Texture.Width / 2.0f, (float)Texture.Height / 2.0f);
+                    Center = new Vector2(Texture.Width / 2.0f, Texture.Height / 2.0f);
                     spriteBatch.Draw(Texture, new Vector2(Position.X, Position.Y + (layer * -Main.ScrollY)), new Rectangle(0, 0, Texture.Width, Texture.Height), Color.FromNonPremultiplied(Colour.ToVector4()), Rotation, Center, Scale, SpriteEffects.None, 0.0f);
                 }
                 else

@@ -33,7 +33,7 @@ namespace BRIRIVO
                 particle[i].LifeSpan = 3.5f;
                 particle[i].Rotation = MathHelper.ToRadians(GameHelper.Random.Next(360));
                 particle[i].StartPosition = new Vector2(Main.Rocket.Position.X + 60, Main.Rocket.Position.Y + 300);
-                particle[i].EndPosition = new Vector2(Main.Rocket.Position.X + 60 + (float)GameHelper.Random.Next(-100, 100), Main.Rocket.Position.Y + 200);
+                particle[i].EndPosition = new Vector2(Main.Rocket.Position.X + 60 + GameHelper.Random.Next(-100, 100), Main.Rocket.Position.Y + 200);
             }
             particle[0].isVisible = true;
             isEnabled = true;
@@ -77,7 +77,7 @@ namespace BRIRIVO
                     Vector2 spawn = new Vector2(Main.Rocket.Position.X + Main.Rocket.Center.X, Main.Rocket.StartPosition.Y + Main.Rocket.Center.Y + 135); ;
                     spawn = Vector2.Transform(spawn, Main.Rocket.RotationMatrix);
                     particle[i].StartPosition = new Vector2(spawn.X, spawn.Y + Main.ScrollY);
-                    particle[i].EndPosition = new Vector2(spawn.X + (float)GameHelper.Random.Next(-150, 150), spawn.Y + Main.ScrollY);
+                    particle[i].EndPosition = new Vector2(spawn.X + GameHelper.Random.Next(-150, 150), spawn.Y + Main.ScrollY);
                     break;
                 }
             }

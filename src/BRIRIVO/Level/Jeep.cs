@@ -25,7 +25,7 @@ namespace BRIRIVO
             wheelRotation += 15 * (float)gameTime.ElapsedGameTime.TotalSeconds;
             
             Position += new Vector2(speed, 0);
-            Position = new Vector2(Position.X, 620 + ((int)FENVOLOR.Helpers.GameHelper.Random.Next(-1, 1)));
+            Position = new Vector2(Position.X, 620 + FENVOLOR.Helpers.GameHelper.Random.Next(-1, 1));
 
             
             base.Update(gameTime);

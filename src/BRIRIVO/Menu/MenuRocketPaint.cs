@@ -951,9 +951,7 @@ namespace BRIRIVO
 
             picker.GetData<Color>(0, new Rectangle(X - (int)position.X - 420, Y - (int)position.Y, 1, 1), alphaArray, 0, 1);
 
-            Color c = new Color(alphaArray[0].ToVector4());
-
-            return c;
+            return new Color(alphaArray[0].ToVector4());
 
         }
 
@@ -1102,7 +1100,6 @@ namespace BRIRIVO
 
             //load
 
-            string filename = file;
             try
             {
                 int rocketWidth = rocketAlpha.Width;
@@ -1125,7 +1122,7 @@ namespace BRIRIVO
 
 
 
-                byte[] returnBytes = Compression.DeCompress(FileToArray(filename), 342810);
+                byte[] returnBytes = Compression.DeCompress(FileToArray(file), 342810);
 
                 String res = UTF8ByteArrayToString(returnBytes);
 
@@ -1196,9 +1193,7 @@ namespace BRIRIVO
 
             System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
 
-            byte[] byteArray = encoding.GetBytes(pXmlString);
-
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
 
             #endregion
 
@@ -1214,9 +1209,7 @@ namespace BRIRIVO
 
             System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
 
-            String constructedString = encoding.GetString(characters, 0, characters.Length);
-
-            return (constructedString);
+            return encoding.GetString(characters, 0, characters.Length);
 
             #endregion
 

@@ -105,7 +105,7 @@ namespace BRIRIVO
                         if (v.GamerTag == "Empty")
                             c = Color.Gray;
 
-                        if (v.GamerTag == ((Gamer)SignedInGamer.SignedInGamers[GameHelper.ControllingPlayer.Value]).Gamertag)
+                        if (v.GamerTag == SignedInGamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag)
                             c = Color.Red;
 
                         if (position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) > 250 && position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) < 480)
@@ -130,7 +130,7 @@ namespace BRIRIVO
                         if (v.GamerTag == "Empty")
                             c = Color.Gray;
 
-                        if (v.GamerTag == ((Gamer)SignedInGamer.SignedInGamers[GameHelper.ControllingPlayer.Value]).Gamertag)
+                        if (v.GamerTag == SignedInGamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag)
                             c = Color.Red;
 
                         if (position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) > 250 && position.Y + 80 + 35 * i - MathHelper.Lerp(0, scrollRange, r) < 480)
