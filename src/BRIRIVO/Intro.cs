@@ -16,7 +16,7 @@ namespace BRIRIVO
         Texture2D starBase;
         SpriteFont font;
         float scroll = 0f;
-        float logoPosition = 720f;
+        float logoPosition = Globals.Constants.RESOLUTION_Y;
         float scale = 0;
 
         float time = 0f;
@@ -46,7 +46,7 @@ namespace BRIRIVO
                     isLoaded = true;
                 }
             }
-            logoPosition = MathHelper.SmoothStep(720f, 50f, time / 2.5f);
+            logoPosition = MathHelper.SmoothStep(Globals.Constants.RESOLUTION_Y, 50f, time / 2.5f);
 
             scale = MathHelper.SmoothStep(0, 1f, time / 2.5f);
         }
@@ -55,7 +55,7 @@ namespace BRIRIVO
         {
             Main.Graphics.GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin();
-            spriteBatch.Draw(starBase, new Vector2(-1280 + scroll, 0), Color.White);
+            spriteBatch.Draw(starBase, new Vector2(-Globals.Constants.RESOLUTION_X + scroll, 0), Color.White);
             spriteBatch.Draw(starBase, new Vector2(scroll, 0), Color.White);
             spriteBatch.Draw(logo, new Vector2(267 + logo.Width / 2, logoPosition + logo.Height / 2), new Rectangle(0, 0, logo.Width, logo.Height), Color.White, 0, new Vector2(logo.Width / 2, logo.Height / 2), scale, SpriteEffects.None, 0);
             spriteBatch.Draw(earth, new Vector2(0, 0), Color.White);

@@ -138,8 +138,8 @@ namespace BRIRIVO
         {
             Graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
-            Graphics.PreferredBackBufferWidth = 1280;
-            Graphics.PreferredBackBufferHeight = 720;
+            Graphics.PreferredBackBufferWidth = Globals.Constants.RESOLUTION_X;
+            Graphics.PreferredBackBufferHeight = Globals.Constants.RESOLUTION_Y;
             Graphics.SynchronizeWithVerticalRetrace = true;
             IsFixedTimeStep = true;
 
@@ -221,7 +221,7 @@ namespace BRIRIVO
             {
                 int rand = GameHelper.Random.Next(1, 6);
                 clouds[i] = new Clouds(this, "Sky/cloud" + rand);
-                clouds[i].Position = new Vector2(GameHelper.Random.Next(-clouds[i].Texture.Width, 1280 - clouds[i].Texture.Width), GameHelper.Random.Next(-10000, -1000));
+                clouds[i].Position = new Vector2(GameHelper.Random.Next(-clouds[i].Texture.Width, Globals.Constants.RESOLUTION_X - clouds[i].Texture.Width), GameHelper.Random.Next(-10000, -1000));
                 clouds[i].Scale = 0.5f;
 
                 if (rand == 1 | rand == 2)
@@ -701,7 +701,7 @@ namespace BRIRIVO
             explosion.Kaboom.isVisible = true;
             explosion.Kaboom.LifeSpan = 1.3f;
 
-            if (GameSettings.isSFXEnabled) sfxExplosion.Play(0.5f, 0, -1f + (Rocket.Position.X / 1280f) * 2f);
+            if (GameSettings.isSFXEnabled) sfxExplosion.Play(0.5f, 0, -1f + (Rocket.Position.X / Globals.Constants.RESOLUTION_X) * 2f);
         }
 
         private void EndBestOfFiveAttempt()

@@ -73,7 +73,7 @@ namespace BRIRIVO
                     }
                 }
 
-                if (Position.X > 1280)
+                if (Position.X > Globals.Constants.RESOLUTION_X)
                 {
                     isJumping = false;
                     isVisible = false;
@@ -82,7 +82,7 @@ namespace BRIRIVO
             }
             else
             {
-                sfxMonkeyInstance.Pan = MathHelper.SmoothStep(-0.7f, 0.7f, Main.Rocket.Position.X/1280);
+                sfxMonkeyInstance.Pan = MathHelper.SmoothStep(-0.7f, 0.7f, Main.Rocket.Position.X / Globals.Constants.RESOLUTION_X);
             }
 
             base.Update(gameTime);

@@ -60,7 +60,7 @@ namespace BRIRIVO
                     
                     if(GameSettings.isSFXEnabled)
                     {
-                        sfxFuelPickupInstance.Pan = -1 + (this.Position.X / 1280.0f * 2.0f);
+                        sfxFuelPickupInstance.Pan = -1 + (this.Position.X / Globals.Constants.RESOLUTION_X * 2.0f);
                         sfxFuelPickupInstance.Play();
                     }
 

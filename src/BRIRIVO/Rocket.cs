@@ -208,7 +208,7 @@ namespace BRIRIVO
                     sfxThrusterInstance.Volume = FlameSize - 0.25f;
                     sfxThrusterInstance.Volume *= 0.6f;
                     sfxThrusterInstance.Pitch = -0.5f + MathHelper.Lerp(0.0f, 0.5f, FlameSize / 1.0f);
-                    sfxThrusterInstance.Pan = MathHelper.SmoothStep(-0.7f, 0.7f, Position.X / 1280);
+                    sfxThrusterInstance.Pan = MathHelper.SmoothStep(-0.7f, 0.7f, Position.X / Globals.Constants.RESOLUTION_X);
 
                     if (Main.menu.isVisible)
                     {

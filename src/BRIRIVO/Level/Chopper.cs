@@ -45,7 +45,7 @@ namespace BRIRIVO
         {
             if (GameSettings.isSFXEnabled)
             {
-                GameSounds.UpdateSound(Position, layer, sfxInstance, 0, 1280, 1200);
+                GameSounds.UpdateSound(Position, layer, sfxInstance, 0, Globals.Constants.RESOLUTION_X, 1200);
                 sfxInstance.Volume *= 0.1f;
             }
             else

@@ -48,7 +48,7 @@ namespace BRIRIVO
                 {
                     Speed = 1.5f;
                 }
-                if (Position.X > 1280)
+                if (Position.X > Globals.Constants.RESOLUTION_X)
                 {
                     Position = new Vector2(-Texture.Width-100, Position.Y);
                 }

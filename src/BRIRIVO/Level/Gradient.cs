@@ -26,7 +26,7 @@ namespace BRIRIVO
 
         public void Draw(GameTime gametTime, SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(texture, new Rectangle(0, 0, 1280, 720), new Rectangle(0, pos, texture.Width, 1), Color.White); 
+            spriteBatch.Draw(texture, new Rectangle(0, 0, Globals.Constants.RESOLUTION_X, Globals.Constants.RESOLUTION_Y), new Rectangle(0, pos, texture.Width, 1), Color.White); 
         }
 
     }

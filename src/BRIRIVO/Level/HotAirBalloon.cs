@@ -26,7 +26,7 @@ namespace BRIRIVO
         {
             Position += new Vector2(3 * (float)gameTime.ElapsedGameTime.TotalSeconds, -4 * (float)gameTime.ElapsedGameTime.TotalSeconds);
 
-            if (Position.X > 1280f)
+            if (Position.X > Globals.Constants.RESOLUTION_X)
                 Position = new Vector2(0, Position.Y);
 
             base.Update(gameTime);

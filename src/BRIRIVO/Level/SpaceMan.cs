@@ -70,7 +70,7 @@ namespace BRIRIVO
             }
             else
             {
-                sfxInstance.Pan = MathHelper.SmoothStep(-0.7f, 0.7f, Main.Rocket.Position.X / 1280f);
+                sfxInstance.Pan = MathHelper.SmoothStep(-0.7f, 0.7f, Main.Rocket.Position.X / Globals.Constants.RESOLUTION_X);
             }
 
             base.Update(gameTime);
