@@ -10,27 +10,27 @@ namespace BRIRIVO
            instance.Pan = MathHelper.SmoothStep(-1, 1,
                             (position.X + left * -1) / (right - left));
 
-            float V;
+            float verticalDistance;
             if ((position.Y * -1) > ((Main.ScrollY + 385) * layer * -1))
-                V = (position.Y * -1) - ((Main.ScrollY + 385) * layer * -1);
+                verticalDistance = (position.Y * -1) - ((Main.ScrollY + 385) * layer * -1);
             else
-                V = ((Main.ScrollY + 385) * layer * -1) -  (position.Y * -1);
+                verticalDistance = ((Main.ScrollY + 385) * layer * -1) -  (position.Y * -1);
 
-            float PanSpeed = 0;
+            float horizontalVolume = 0;
             if (position.X > 640)
             {
-                PanSpeed = MathHelper.SmoothStep(1, 0, (position.X - 640) / (right - 640));
+                horizontalVolume = MathHelper.SmoothStep(1, 0, (position.X - 640) / (right - 640));
             }
             else
             {
-                PanSpeed = MathHelper.SmoothStep(1, 0, (640 - position.X) / (640 - left));
+                horizontalVolume = MathHelper.SmoothStep(1, 0, (640 - position.X) / (640 - left));
             }
-            if (PanSpeed > 1)
-                PanSpeed = 1;
+            if (horizontalVolume > 1)
+                horizontalVolume = 1;
 
-            if (V < radius)
+            if (verticalDistance < radius)
             {
-                instance.Volume = MathHelper.SmoothStep(1, 0, (V) / radius) * PanSpeed;
+                instance.Volume = MathHelper.SmoothStep(1, 0, (verticalDistance) / radius) * horizontalVolume;
             }
             else
             {

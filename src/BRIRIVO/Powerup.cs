@@ -11,7 +11,7 @@ namespace BRIRIVO
         public PowerupType PowerupType { get; set; }
 
         Color[] powerupTextureData;
-        float speed;
+        float pulse;
         bool direction = true;
 
         SoundEffectInstance sfxFuelPickupInstance;
@@ -24,8 +24,8 @@ namespace BRIRIVO
             this.powerupTextureData = new Color[Texture.Width * Texture.Height];
             Texture.GetData(powerupTextureData);
 
-            SoundEffect bingo = game.Content.Load<SoundEffect>("Sounds/Fuel");
-            sfxFuelPickupInstance = bingo.CreateInstance();
+            SoundEffect sfxFuelPickup = game.Content.Load<SoundEffect>("Sounds/Fuel");
+            sfxFuelPickupInstance = sfxFuelPickup.CreateInstance();
         }
 
         public void Initialize()
@@ -78,14 +78,14 @@ namespace BRIRIVO
         private void UpdatePulse(GameTime gameTime)
         {
             if (direction)
-                speed += 1.2f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                pulse += 1.2f * (float)gameTime.ElapsedGameTime.TotalSeconds;
             else
-                speed -= 1.2f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                pulse -= 1.2f * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (speed > 1) { speed = 1; direction = false; }
-            if (speed < 0) { speed = 0; direction = true; }
+            if (pulse > 1) { pulse = 1; direction = false; }
+            if (pulse < 0) { pulse = 0; direction = true; }
 
-            this.Scale = MathHelper.SmoothStep(0.8f, 1.04f, speed);
+            this.Scale = MathHelper.SmoothStep(0.8f, 1.04f, pulse);
         }
 
         public void RePosition()

@@ -24,7 +24,7 @@ namespace BRIRIVO
                 pos = 0;
         }
 
-        public void Draw(GameTime gametTime, SpriteBatch spriteBatch)
+        public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             spriteBatch.Draw(texture, new Rectangle(0, 0, Globals.Constants.RESOLUTION_X, Globals.Constants.RESOLUTION_Y), new Rectangle(0, pos, texture.Width, 1), Color.White); 
         }
