@@ -330,7 +330,7 @@ namespace BRIRIVO
                                     Message = "You are on Version: " + Main.Version + " and " + remoteGamer.Gamertag + " is on " + VersionNumber;
                                     System.Diagnostics.Trace.WriteLine("ERROR - Gamer trying to join is on the incorrect version");
 
-                                    packetWriter.Write((int)1);
+                                    packetWriter.Write((int)NetworkState.endSession);
                                     gamer.SendData(packetWriter, SendDataOptions.Reliable, remoteGamer);
                                     continue;
                                 }
@@ -525,7 +525,7 @@ namespace BRIRIVO
 
                 IAsyncResult result =
                 NetworkSession.BeginCreate(type,
-                                            gamers, 31, 0,
+                                            gamers, maxGamers, 0,
                                             props,
                                             null, null);
                 ThreadSession thread = new ThreadSession(result);
@@ -1044,7 +1044,7 @@ namespace BRIRIVO
 
             foreach (SignedInGamer gamer in SignedInGamer.SignedInGamers)
             {
-                if (gamers.Count >= 1)
+                if (gamers.Count >= maxLocalGamers)
                 {
                     break;
                 }

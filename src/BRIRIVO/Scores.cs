@@ -169,7 +169,7 @@ namespace BRIRIVO
                 {
                     if (!local.IsGuest)
                     {
-                        Main.live.PacketWriter.Write(6);
+                        Main.live.PacketWriter.Write((int)LIVE.NetworkState.sendPartyScore);
                         Main.live.PacketWriter.Write(score.GamerTag);
                         Main.live.PacketWriter.Write(score.TopScore);
                         local.SendData(Main.live.PacketWriter, SendDataOptions.Reliable);
@@ -186,7 +186,7 @@ namespace BRIRIVO
                 {
                     if (!local.IsGuest)
                     {
-                        Main.live.PacketWriter.Write(2);
+                        Main.live.PacketWriter.Write((int)LIVE.NetworkState.sendScores);
                         Main.live.PacketWriter.Write(score.GamerTag);
                         Main.live.PacketWriter.Write(score.TopScore);
                         local.SendData(Main.live.PacketWriter, SendDataOptions.Reliable);

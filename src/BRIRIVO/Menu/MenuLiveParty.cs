@@ -214,7 +214,7 @@ namespace BRIRIVO
                     if (gamer != null)
                     {
                         //0 = Game version
-                        Main.live.PacketWriter.Write(0);                        
+                        Main.live.PacketWriter.Write((int)LIVE.NetworkState.version);                        
                         Main.live.PacketWriter.Write(Main.Version);
                         gamer.SendData(Main.live.PacketWriter, SendDataOptions.Reliable);
                         Trace.WriteLine("Sending Gamers Game Version number to the server");

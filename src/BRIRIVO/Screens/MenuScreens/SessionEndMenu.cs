@@ -412,7 +412,7 @@ namespace BRIRIVO
                 }
 
                 animTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                if (iHotseatFrame == 4)
+                if (iHotseatFrame == TOTAL_FRAMES)
                 {
                     if (animTime >= 3)
                     {
