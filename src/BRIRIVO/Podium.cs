@@ -18,7 +18,7 @@ namespace BRIRIVO
         private Texture2D buttonA;
         private SpriteFont font;
         private Int32 iCountDown = 15;
-        private float remainingTime;
+        private float elapsedTime;
         private PodiumAvatar placed2nd;
         private PodiumAvatar placed1st;
         private PodiumAvatar placed3rd;
@@ -172,11 +172,11 @@ namespace BRIRIVO
                 placed2nd.Update();
                 placed3rd.Update();
 
-                remainingTime += (float)gameTime.ElapsedGameTime.TotalSeconds;;
+                elapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;;
 
-                if (remainingTime >= 1)
+                if (elapsedTime >= 1)
                 {
-                    remainingTime = 0;
+                    elapsedTime = 0;
                     iCountDown--;
 
                     if (iCountDown < 1)
@@ -190,7 +190,7 @@ namespace BRIRIVO
                 {
                     isVisible = false;
                     iCountDown = 15;
-                    remainingTime = 0;
+                    elapsedTime = 0;
                 }
             }
         }

@@ -57,7 +57,7 @@ namespace BRIRIVO
 
             if (place > -1)
             {
-                List<Score> tmp = this.TopFriendScores.OrderByDescending(pet => pet.TopScore).ToList();
+                List<Score> tmp = this.TopFriendScores.OrderByDescending(x => x.TopScore).ToList();
 
                 if (this.TopFriendScores.Where(x => x.GamerTag == gamerTag).Count() > 0)
                 {
@@ -130,7 +130,7 @@ namespace BRIRIVO
             if (place > -1)
             {
                 //Convert in a more friendly form
-                List<Score> tmp = this.worldTop.OrderByDescending(pet => pet.TopScore).ToList();
+                List<Score> tmp = this.worldTop.OrderByDescending(x => x.TopScore).ToList();
                 
                 //If this gamertag already has a score entered get it's pos
                 //Check whether the score entered is more than previous
@@ -227,7 +227,7 @@ namespace BRIRIVO
             if (place > -1)
             {
                 //Convert in a more friendly form
-                List<Score> tmp = this.worldTop.OrderByDescending(pet => pet.TopScore).ToList();
+                List<Score> tmp = this.worldTop.OrderByDescending(x => x.TopScore).ToList();
                 tmp.RemoveAll(x => x.GamerTag == score.GamerTag && x.TopScore < score.TopScore);
                 if (!tmp.Any(x => x.GamerTag == score.GamerTag))
                     tmp.Add(new Score(score));

@@ -16,7 +16,7 @@ namespace BRIRIVO
     {
         SpriteFont font, font16;
 
-        Texture2D timeLimitSelected;
+        Texture2D starsSelected;
         Texture2D bestOfFiveSelected;
         Texture2D toTheMoonSelected;
 
@@ -38,7 +38,7 @@ namespace BRIRIVO
             font = game.Content.Load<SpriteFont>("Fonts/smallFont"); 
             font16 = game.Content.Load<SpriteFont>("Fonts/Roughage16");
 
-            timeLimitSelected = game.Content.Load<Texture2D>("Menu/LIVE/54StarsHighlighted");
+            starsSelected = game.Content.Load<Texture2D>("Menu/LIVE/54StarsHighlighted");
             bestOfFiveSelected = game.Content.Load<Texture2D>("Menu/LIVE/BestOfFiveHighlighted");
             toTheMoonSelected = game.Content.Load<Texture2D>("Menu/LIVE/ToTheMoonHighlighted");
 
@@ -162,7 +162,7 @@ namespace BRIRIVO
                             }
                             if (input.IsNewButtonPress(Buttons.Y, GameHelper.ControllingPlayer))
                             {
-                                bool isSigningIn = false;
+                                bool hasShownPartySessions = false;
                                 foreach (SignedInGamer player in Gamer.SignedInGamers)
                                 {
                                     if (player.PlayerIndex == GameHelper.ControllingPlayer.Value)
@@ -170,13 +170,13 @@ namespace BRIRIVO
                                         if (player.PartySize > 1)
                                         {
                                             Guide.ShowPartySessions(player.PlayerIndex);
-                                            isSigningIn = true;
+                                            hasShownPartySessions = true;
                                             break;
                                         }
                                     }
                                 }
 
-                                if (!isSigningIn)
+                                if (!hasShownPartySessions)
                                 {
                                     Guide.ShowGameInvite(GameHelper.ControllingPlayer.Value, null);
                                 }
@@ -308,7 +308,7 @@ namespace BRIRIVO
                 switch (Main.GameMode)
                 {
                     case GameMode.Stars:
-                        spriteBatch.Draw(timeLimitSelected, new Vector2(position.X + 53, position.Y - 25), new Rectangle(0, 0, timeLimitSelected.Width, timeLimitSelected.Height), Color.White, 0, new Vector2(0, 0), .5f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(starsSelected, new Vector2(position.X + 53, position.Y - 25), new Rectangle(0, 0, starsSelected.Width, starsSelected.Height), Color.White, 0, new Vector2(0, 0), .5f, SpriteEffects.None, 0);
                         spriteBatch.DrawString(font16, "With unlimited fuel, be the first \n\rto collect 54 stars before anyone else.", new Vector2(position.X + 150, position.Y - 20), Color.Black);
                         break;
                     case GameMode.BestOfFive:

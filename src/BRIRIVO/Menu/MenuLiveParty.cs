@@ -13,7 +13,7 @@ namespace BRIRIVO
 {
     class MenuLiveParty : MenuItem
     {
-        private Texture2D timeLimit, timeLimitSelected, bestOfFive, bestOfFiveSelected, toTheMoon, toTheMoonSelected;
+        private Texture2D stars, starsSelected, bestOfFive, bestOfFiveSelected, toTheMoon, toTheMoonSelected;
         private MenuButton buttonA;
 
         private SoundEffect sfxSwoosh;
@@ -33,8 +33,8 @@ namespace BRIRIVO
 
         public MenuLiveParty(Game game) : base(game, "LIVE Party", new Vector2(0, 50))
         {
-            timeLimit = game.Content.Load<Texture2D>("Menu/LIVE/54Stars");
-            timeLimitSelected = game.Content.Load<Texture2D>("Menu/LIVE/54StarsHighlighted");
+            stars = game.Content.Load<Texture2D>("Menu/LIVE/54Stars");
+            starsSelected = game.Content.Load<Texture2D>("Menu/LIVE/54StarsHighlighted");
             bestOfFive = game.Content.Load<Texture2D>("Menu/LIVE/BestOfFive");
             bestOfFiveSelected = game.Content.Load<Texture2D>("Menu/LIVE/BestOfFiveHighlighted");
             toTheMoon = game.Content.Load<Texture2D>("Menu/LIVE/ToTheMoon");
@@ -73,7 +73,7 @@ namespace BRIRIVO
             containerLobby.Podium.Reset();            
         }
   
-        public void FindGameSessions(SessionType SessionType)
+        public void FindGameSessions(SessionType sessionType)
         {
             try
             {
@@ -238,7 +238,7 @@ namespace BRIRIVO
             Main.live.hasSynchedCompleted = true;
         }
 
-        public void CreateGameSession(PlayerIndex playerIndex, NetworkSessionType type, SessionType GameType, bool isPrivate)
+        public void CreateGameSession(PlayerIndex playerIndex, NetworkSessionType type, SessionType sessionType, bool isPrivate)
         {
             try
             {
@@ -250,7 +250,7 @@ namespace BRIRIVO
                 IAsyncResult nr;
                 NetworkSessionProperties properties = new NetworkSessionProperties();
 
-                switch (GameType)
+                switch (sessionType)
                 {
                     case SessionType.FindGame:
                         {
@@ -452,27 +452,27 @@ namespace BRIRIVO
                         case GameMode.NoneSelected:
                             spriteBatch.Draw(bestOfFive, new Vector2(position.X + 70, position.Y - 8), Color.White);
                             spriteBatch.Draw(toTheMoon, new Vector2(position.X + 285, position.Y - 8), Color.White);
-                            spriteBatch.Draw(timeLimit, new Vector2(position.X + 500, position.Y - 8), Color.White);
+                            spriteBatch.Draw(stars, new Vector2(position.X + 500, position.Y - 8), Color.White);
                             spriteBatch.DrawString(smallFont, "Play online against your friends", new Vector2(position.X + 70, position.Y + 200), Color.Black);
                             break;
                         case GameMode.Stars:
                             spriteBatch.Draw(bestOfFive, new Vector2(position.X + 70, position.Y - 8), Color.White);
                             spriteBatch.Draw(toTheMoon, new Vector2(position.X + 285, position.Y - 8), Color.White);
-                            spriteBatch.Draw(timeLimitSelected, new Vector2(position.X + 500, position.Y - 8), Color.White);
+                            spriteBatch.Draw(starsSelected, new Vector2(position.X + 500, position.Y - 8), Color.White);
                             spriteBatch.DrawString(smallFont, "With unlimited fuel, be the first to collect\n\r54 stars before anyone else", new Vector2(position.X + 70, position.Y + 200), Color.Black);
                             buttonA.Draw(gameTime, spriteBatch, "Next", new Vector2(position.X + 620, position.Y + 325));
                             break;
                         case GameMode.BestOfFive:
                             spriteBatch.Draw(bestOfFiveSelected, new Vector2(position.X + 70, position.Y - 8), Color.White);
                             spriteBatch.Draw(toTheMoon, new Vector2(position.X + 285, position.Y - 8), Color.White);
-                            spriteBatch.Draw(timeLimit, new Vector2(position.X + 500, position.Y - 8), Color.White);
+                            spriteBatch.Draw(stars, new Vector2(position.X + 500, position.Y - 8), Color.White);
                             spriteBatch.DrawString(smallFont, "Players have 5 attempts to post their highest score.", new Vector2(position.X + 70, position.Y + 200), Color.Black);
                             buttonA.Draw(gameTime, spriteBatch, "Next", new Vector2(position.X + 620, position.Y + 325));
                             break;
                         case GameMode.ToTheMoon:
                             spriteBatch.Draw(bestOfFive, new Vector2(position.X + 70, position.Y - 8), Color.White);
                             spriteBatch.Draw(toTheMoonSelected, new Vector2(position.X + 285, position.Y - 8), Color.White);
-                            spriteBatch.Draw(timeLimit, new Vector2(position.X + 500, position.Y - 8), Color.White);
+                            spriteBatch.Draw(stars, new Vector2(position.X + 500, position.Y - 8), Color.White);
                             spriteBatch.DrawString(smallFont, "The player with the highest combined score\n\rafter 5 attempts wins this challenge", new Vector2(position.X + 70, position.Y + 200), Color.Black);
                             buttonA.Draw(gameTime, spriteBatch, "Next", new Vector2(position.X + 620, position.Y + 325));
                             break;

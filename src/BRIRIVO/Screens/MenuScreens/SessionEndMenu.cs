@@ -18,7 +18,7 @@ namespace BRIRIVO
 {
     public class SessionEndMenu
     {
-        Texture2D aButton;
+        Texture2D background;
         Texture2D[] hotseat = new Texture2D[5];
         SpriteFont mainScoreFont;
         SpriteFont topScoresFont;
@@ -34,7 +34,7 @@ namespace BRIRIVO
         float elapsedTime;
         int iSeconds = 5;
 
-        Texture2D pressAtoResart;
+        Texture2D pressAtoRestart;
 
         MenuButton buttonX;
 
@@ -55,7 +55,7 @@ namespace BRIRIVO
 
         public SessionEndMenu(Game game)
         {
-            aButton = game.Content.Load<Texture2D>("Menu/SplashBackground");
+            background = game.Content.Load<Texture2D>("Menu/SplashBackground");
             mainScoreFont = game.Content.Load<SpriteFont>("Fonts/MainScore");
             topScoresFont = game.Content.Load<SpriteFont>("Fonts/TopScores");
             smallFont = game.Content.Load<SpriteFont>("Fonts/smallFont");
@@ -63,7 +63,7 @@ namespace BRIRIVO
 
             scrollBar = game.Content.Load<Texture2D>("Menu/ScrollBar");
             scrollBarMover = game.Content.Load<Texture2D>("Menu/ScrollBarMover");
-            pressAtoResart = game.Content.Load<Texture2D>("Menu/pressAtoStart");
+            pressAtoRestart = game.Content.Load<Texture2D>("Menu/pressAtoStart");
 
             buttonX = new MenuButton(game, MenuButton.ControllerButton.X);
 
@@ -224,7 +224,7 @@ namespace BRIRIVO
         {
             if (isVisible)
             {
-                spriteBatch.Draw(aButton, new Vector2(0, 0), Color.White);
+                spriteBatch.Draw(background, new Vector2(0, 0), Color.White);
                 //Main score
                 spriteBatch.DrawString(mainScoreFont, Main.Records.LastAttempt.TopScore.ToString(), new Vector2(638 - mainScoreFont.MeasureString(Main.Records.LastAttempt.TopScore.ToString()).X / 2, 156), Color.Black);
                 spriteBatch.DrawString(topScoresFont, Main.Records.LastAttempt.GamerTag.ToString(),
@@ -239,7 +239,7 @@ namespace BRIRIVO
 
                 //Draw top friend scores that fall within the scroll bounds 
                 int iCount = TopScores.TopScores.Count();
-                float i2 = fPos / iCount;
+                float scrollAmount = fPos / iCount;
 
                 if (Main.live.NetworkSession == null)
                     Main.GameMode = GameMode.NoneSelected;
@@ -248,12 +248,12 @@ namespace BRIRIVO
                 {
                     iCount = Main.live.NetworkSession.AllGamers.Count;
 
-                    i2 = fPos / iCount;
-                    if (i2 >= 1)
-                        i2 = 0;
+                    scrollAmount = fPos / iCount;
+                    if (scrollAmount >= 1)
+                        scrollAmount = 0;
 
                     if (iCount < 6)
-                        i2 = 0;
+                        scrollAmount = 0;
 
                     int iPlacement = 0;
                     int iPlacedPlayers = 0;
@@ -272,12 +272,12 @@ namespace BRIRIVO
                         order = order.OrderByDescending(x => x.TotalHeight + x.Height).ToList();
                     }
 
-                    foreach (LivePlayer sortedGamertag in order)
+                    foreach (LivePlayer player in order)
                     {
                         int iExtraOffset = (iCount - 5) * 38;
                         Color drawColour = Color.Black;
 
-                        if (sortedGamertag.Attempts == Main.Attempts)
+                        if (player.Attempts == Main.Attempts)
                         {
                             drawColour = Color.Black;
                             iPlacedPlayers++;
@@ -286,18 +286,18 @@ namespace BRIRIVO
                         {
                             drawColour = Color.Red;
                         }
-                        spriteBatch.DrawString(topScoresFont, sortedGamertag.Gamer, new Vector2(671, 295 + 38 * iPlacement - MathHelper.Lerp(0, iExtraOffset, i2)), drawColour);
+                        spriteBatch.DrawString(topScoresFont, player.Gamer, new Vector2(671, 295 + 38 * iPlacement - MathHelper.Lerp(0, iExtraOffset, scrollAmount)), drawColour);
 
                         if (Main.GameMode == GameMode.BestOfFive)
                         {
-                            spriteBatch.DrawString(topScoresFont, sortedGamertag.MaxHeight.ToString(),
-                                new Vector2(1063 - topScoresFont.MeasureString(sortedGamertag.MaxHeight.ToString()).X, 295 + 38 * iPlacement - MathHelper.Lerp(0, iExtraOffset, i2)), drawColour);
+                            spriteBatch.DrawString(topScoresFont, player.MaxHeight.ToString(),
+                                new Vector2(1063 - topScoresFont.MeasureString(player.MaxHeight.ToString()).X, 295 + 38 * iPlacement - MathHelper.Lerp(0, iExtraOffset, scrollAmount)), drawColour);
                         }
                         else
                         {
-                            int iTotal = sortedGamertag.MaxHeight + sortedGamertag.TotalHeight;
+                            int iTotal = player.MaxHeight + player.TotalHeight;
                             spriteBatch.DrawString(topScoresFont, iTotal.ToString(),
-                                new Vector2(1063 - topScoresFont.MeasureString(iTotal.ToString()).X, 295 + 38 * iPlacement - MathHelper.Lerp(0, iExtraOffset, i2)), drawColour);
+                                new Vector2(1063 - topScoresFont.MeasureString(iTotal.ToString()).X, 295 + 38 * iPlacement - MathHelper.Lerp(0, iExtraOffset, scrollAmount)), drawColour);
                         }
                         iPlacement++;
                     }
@@ -311,12 +311,12 @@ namespace BRIRIVO
                     for (int i = 0; i < TopScores.TopFriendScores.Count(); i++)
                     {
                         int iExtraOffset = (iCount - 5) * 38;
-                        if (295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, i2) > 272 && 295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, i2) < 465)
+                        if (295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, scrollAmount) > 272 && 295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, scrollAmount) < 465)
                         {
                             spriteBatch.DrawString(topScoresFont, TopScores.TopFriendScores[i].GamerTag,
-                                new Vector2(671, 295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, i2)), Color.Black);
+                                new Vector2(671, 295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, scrollAmount)), Color.Black);
                             spriteBatch.DrawString(topScoresFont, TopScores.TopFriendScores[i].TopScore.ToString(),
-                                new Vector2(1063 - topScoresFont.MeasureString(TopScores.TopFriendScores[i].TopScore.ToString()).X, 295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, i2)), Color.Black);
+                                new Vector2(1063 - topScoresFont.MeasureString(TopScores.TopFriendScores[i].TopScore.ToString()).X, 295 + 38 * i - MathHelper.Lerp(0, iExtraOffset, scrollAmount)), Color.Black);
                         }
                     }
                 }
@@ -327,9 +327,9 @@ namespace BRIRIVO
                 }
                 
                 //Scroll bar
-                if (i2 <= 1 && iCount > 5)
+                if (scrollAmount <= 1 && iCount > 5)
                 {
-                    scrollY = MathHelper.Lerp(285, 285 + 155, i2);
+                    scrollY = MathHelper.Lerp(285, 285 + 155, scrollAmount);
                     spriteBatch.Draw(scrollBar, new Vector2(1075, 285), new Rectangle(0, 0, scrollBar.Width, scrollBar.Height), Color.White, 0, new Vector2(0, 0), 0.83f, SpriteEffects.None, 0);
                     spriteBatch.Draw(scrollBarMover, new Vector2(1068, scrollY), Color.White);
                 }
@@ -391,8 +391,8 @@ namespace BRIRIVO
                 }
                 else
                 {
-                    spriteBatch.Draw(pressAtoResart, new Vector2(843 + pressAtoResart.Width / 2, 590 + pressAtoResart.Height / 2),
-                  new Rectangle(0, 0, pressAtoResart.Width, pressAtoResart.Height), Color.White, 0, new Vector2(pressAtoResart.Width / 2, pressAtoResart.Height / 2), scale, SpriteEffects.None, 0);
+                    spriteBatch.Draw(pressAtoRestart, new Vector2(843 + pressAtoRestart.Width / 2, 590 + pressAtoRestart.Height / 2),
+                  new Rectangle(0, 0, pressAtoRestart.Width, pressAtoRestart.Height), Color.White, 0, new Vector2(pressAtoRestart.Width / 2, pressAtoRestart.Height / 2), scale, SpriteEffects.None, 0);
                 }
 
                 //"New Personal Best!"
