@@ -47,7 +47,7 @@ namespace BRIRIVO
         float lastSpaceManFrame = 0;
 
         int iMonkeyFrame = 0;
-        float lastMonkeyFrame = 0, iSpaceManAnimSpeed = 0.3f, iMonkeyAnimSpeed = 0.3f;
+        float lastMonkeyFrame = 0, spaceManAnimSpeed = 0.3f, monkeyAnimSpeed = 0.3f;
 
         public bool isMonkeyEnabled { get; set; }
 
@@ -414,7 +414,7 @@ namespace BRIRIVO
 
             #region Non-Speed
 
-            if (gameTime.TotalGameTime.TotalSeconds - lastMonkeyFrame > iMonkeyAnimSpeed)
+            if (gameTime.TotalGameTime.TotalSeconds - lastMonkeyFrame > monkeyAnimSpeed)
             {
                 lastMonkeyFrame = (float)gameTime.TotalGameTime.TotalSeconds;
 
@@ -426,7 +426,7 @@ namespace BRIRIVO
                 }
             }
 
-            if (gameTime.TotalGameTime.TotalSeconds - lastSpaceManFrame > iSpaceManAnimSpeed)
+            if (gameTime.TotalGameTime.TotalSeconds - lastSpaceManFrame > spaceManAnimSpeed)
             {
                 lastSpaceManFrame = (float)gameTime.TotalGameTime.TotalSeconds;
 
