@@ -32,6 +32,7 @@ namespace AvatarRockets.Tests
                 Assert.True(game.Until(() => Main.Rocket.hasTakenOff, 600));
                 Harness.Hold(Keys.C, true);
                 Assert.True(game.Until(() => Harness.Get<int>(game, "Height") > 300, 600));
+                Assert.True(game.Until(() => Harness.Get<Vector2>(Main.Rocket, "shake").Y % 1 != 0, 60)); // the thrust's shake is fractional
                 Harness.Hold(Keys.C, false);
                 Assert.True(Harness.Get<Sprite>(game, "fuelBar").isVisible);
                 float fuel = Main.Rocket.FuelAmount;
@@ -82,6 +83,20 @@ namespace AvatarRockets.Tests
                 Score top = Main.sessionMenu.TopScores.TopScores[0];
                 Assert.Equal(("Tester", score), (top.GamerTag, top.TopScore));
             }, keepSaves: true);
+
+            // Damaged saves are let go once read: the next saves write over them.
+            string scores = Path.Combine(Harness.Saves, "HiScores.xml"), settings = Path.Combine(Harness.Saves, "settings.xml");
+            File.WriteAllText(scores, "<HiScores>");
+            File.WriteAllText(settings, "<Settings>");
+            Harness.Play(game =>
+            {
+                game.ToMenu();
+                game.Press(Keys.Down, 4);
+                game.Press(Keys.Space);
+                Main.sessionMenu.UpdateHiScore(new Score("Tester", 5));
+            }, keepSaves: true);
+            Assert.Contains("<isSFXEnabled>false</isSFXEnabled>", File.ReadAllText(settings));
+            Assert.Contains("<TopScore>5</TopScore>", File.ReadAllText(scores));
         }
 
         [Fact]

@@ -69,6 +69,11 @@ namespace AvatarRockets.Tests
                 Assert.Contains(other.Got, g => g.StartsWith("showPosition "));
                 LivePlayer me = (LivePlayer)Main.live.NetworkSession.LocalGamers[0].Tag, them = (LivePlayer)Main.live.NetworkSession.RemoteGamers[0].Tag;
                 Assert.Equal((1, 2, 1500, 54), (me.Score, them.Score, them.Height, them.Stars));
+
+                Podium podium = Harness.Get<MenuLiveParty>(Main.menu, "menuLIVEParty").containerLobby.Podium;
+                Assert.True(podium.isVisible);
+                Assert.True(game.Until(() => !podium.isVisible, 1200)); // its countdown runs out
+                Assert.Equal(15, Harness.Get<int>(podium, "iCountDown"));
             });
         }
 

@@ -43,6 +43,7 @@ namespace BRIRIVO
 
             oMS.Position = 0;
             ReadAllBytesFromStream(oDS, oOutData);
+            oDS.Close();
 
             return oOutData;
         }

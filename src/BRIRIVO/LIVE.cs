@@ -280,10 +280,11 @@ namespace BRIRIVO
                             LeaveSession();
                         }
 
-                        foreach (LocalNetworkGamer gamer in networkSession.LocalGamers)
-                        {
-                            ReadIncomingPackets(gamer);
-                        }
+                        if (networkSession != null)
+                            foreach (LocalNetworkGamer gamer in networkSession.LocalGamers)
+                            {
+                                ReadIncomingPackets(gamer);
+                            }
                     }
                 }
             }
@@ -319,7 +320,7 @@ namespace BRIRIVO
                         case NetworkState.endSession:
                             LeaveSession();
                             NetworkMessage = "You need to upgrade to the new version";
-                            break;
+                            return;
                         case NetworkState.version:
                             {
                                 System.Diagnostics.Trace.WriteLine("Version info received from " + remoteGamer.Gamertag);
@@ -1022,7 +1023,7 @@ namespace BRIRIVO
                 Console.WriteLine("Error: " + ex);
             }
 
-
+            availableSessions.Dispose();
             hasSynchedCompleted = true;
         }
 

@@ -12,7 +12,7 @@ namespace BRIRIVO
 
         public static LevelXML Load(string path)
         {
-            Stream stream = File.OpenRead(path);
+            using Stream stream = File.OpenRead(path);
             XmlSerializer serializer = new XmlSerializer(typeof(LevelXML));
             LevelXML level = (LevelXML)serializer.Deserialize(stream);
             stream.Close();

@@ -443,7 +443,7 @@ namespace BRIRIVO
                 {
                     try
                     {
-                        FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
+                        using FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
                         XmlSerializer formatter = new XmlSerializer(typeof(HiScores));
 
                         HiScores hiScores = (HiScores)formatter.Deserialize(fileStream);
@@ -481,7 +481,7 @@ namespace BRIRIVO
                                     Records.PersonalBest = new Score(Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, sessionMenu.TopScores.TopScores[i].TopScore);
                                 }
 
-                                if (Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].IsSignedInToLive)
+                                if (friends != null)
                                 {
                                     foreach (var f in friends)
                                     {
@@ -496,7 +496,7 @@ namespace BRIRIVO
 
                                     if (Records.FriendsRecord.TopScore < sessionMenu.TopScores.TopScores[i].TopScore)
                                     {
-                                        Records.FriendsRecord = new Score(Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, Height);
+                                        Records.FriendsRecord = new Score(Gamer.SignedInGamers[GameHelper.ControllingPlayer.Value].Gamertag, sessionMenu.TopScores.TopScores[i].TopScore);
                                     }
                                 }
                             }
@@ -530,7 +530,7 @@ namespace BRIRIVO
                 {
                     try
                     {
-                        FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
+                        using FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
                         XmlSerializer formatter = new XmlSerializer(typeof(Settings));
 
                         Settings s = (Settings)formatter.Deserialize(fileStream);
@@ -561,7 +561,7 @@ namespace BRIRIVO
                 filename = "Content/Top20.xml";
                 if (File.Exists(filename))
                 {
-                    FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
+                    using FileStream fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
                     XmlSerializer formatter = new XmlSerializer(typeof(HiScores));
 
                     HiScores hiScores = (HiScores)formatter.Deserialize(fileStream);
@@ -1644,7 +1644,14 @@ namespace BRIRIVO
                                                     }
                                                     break;
                                                 case 3:
-                                                    suffix = "rd";
+                                                    if (displayed == 13)
+                                                    {
+                                                        suffix = "th";
+                                                    }
+                                                    else
+                                                    {
+                                                        suffix = "rd";
+                                                    }
                                                     break;
                                             }
                                             if ((int)rocket.StartPosition.Y - s.TopScore - ScrollY - displayY > font.MeasureString("1").Y)

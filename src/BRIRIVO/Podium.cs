@@ -181,7 +181,7 @@ namespace BRIRIVO
 
                     if (iCountDown < 1)
                     {
-                        iCountDown = 5;
+                        iCountDown = 15;
                         isVisible = false;
                     }
                 }

@@ -11,19 +11,27 @@ namespace BRIRIVO
         public AvatarDescription avatarDesc;
         private AvatarRenderer avatarRenderer;
         private AvatarAnimation avatarAnimation;
+        private Int32 iPosition;
 
         public bool isVisible { get; set; }
 
         public void ChangeAvatar(Byte[] description)
         {
             avatarDesc = new AvatarDescription(description);
+            avatarRenderer.Dispose();
             avatarRenderer = new AvatarRenderer(avatarDesc, true);
+
+            if (iPosition == 3)
+            {
+                avatarAnimation = new AvatarAnimation(avatarDesc.BodyType == AvatarBodyType.Male ? AvatarAnimationPreset.MaleLaugh : AvatarAnimationPreset.FemaleLaugh);
+            }
         }
 
 
         public PodiumAvatar(Byte[] avatarDescription, Int32 iPosition)
         {
             isVisible = true;
+            this.iPosition = iPosition;
 
             if (avatarDescription != null)
             {

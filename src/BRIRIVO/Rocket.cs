@@ -334,7 +334,7 @@ namespace BRIRIVO
                     }
                 }
                 
-                shake = new Vector2(GameHelper.Random.Next(-2, 2) * thrust, GameHelper.Random.Next(-10, 10) / 10 * thrust);
+                shake = new Vector2(GameHelper.Random.Next(-2, 2) * thrust, GameHelper.Random.Next(-10, 10) / 10f * thrust);
 
                 flameShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-1, 1));
 
@@ -438,7 +438,7 @@ namespace BRIRIVO
                 }
             }
 
-            shake = new Vector2(GameHelper.Random.Next(-2, 2) * amount, GameHelper.Random.Next(-10, 10) / 10 * amount);
+            shake = new Vector2(GameHelper.Random.Next(-2, 2) * amount, GameHelper.Random.Next(-10, 10) / 10f * amount);
 
             flameShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-1, 1));
 

@@ -63,7 +63,12 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public bool IsLoaded => true;
 
-        public bool IsDisposed => false;
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose()
+        {
+            IsDisposed = true;
+        }
 
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
         {

@@ -235,6 +235,7 @@ namespace BRIRIVO
             {
                 Console.WriteLine("Error: " + ex);
             }
+            Main.live.availableSessions.Dispose();
             Main.live.hasSynchedCompleted = true;
         }
 
