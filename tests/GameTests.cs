@@ -187,8 +187,13 @@ namespace AvatarRockets.Tests
                 game.Press(Keys.Enter);
                 game.Press(Keys.Down, 5);
                 Assert.True(Harness.Get<MenuItem>(Main.menu, "menuCredits").isSelected);
+                MediaPlayer.Play(Main.sfxMusicLayer1); // the song, as at the start (its placeholder lasts a quarter second)
                 game.Press(Keys.Down);
                 Assert.Equal(MediaState.Playing, Harness.Get<VideoStandIn>(Harness.Get<MenuItem>(Main.menu, "menuExit"), "videoPlayer").State);
+                Assert.Equal(MediaState.Paused, MediaPlayer.State);
+                game.Press(Keys.Up); // the music is back on Credits
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                game.Press(Keys.Down);
                 Assert.False(exited);
                 game.Press(Keys.Space);
                 Assert.True(exited);

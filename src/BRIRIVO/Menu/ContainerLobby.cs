@@ -421,6 +421,10 @@ namespace BRIRIVO
                             {
                                 spriteBatch.DrawString(font, (i + 1) + "rd", new Vector2(position.X + 100 - font.MeasureString((i + 1) + "rd").X / 2, position.Y + 70 + (i * 30)), Color.Black);
                             }
+                            if (i > 2)
+                            {
+                                spriteBatch.DrawString(font, (i + 1) + "th", new Vector2(position.X + 100 - font.MeasureString((i + 1) + "th").X / 2, position.Y + 70 + (i * 30)), Color.Black);
+                            }
 
                             i++;
                         }
@@ -434,6 +438,10 @@ namespace BRIRIVO
                         if (i == 2)
                         {
                             spriteBatch.DrawString(font, (i + 1) + "rd", new Vector2(position.X + 100 - font.MeasureString((i + 1) + "rd").X / 2, position.Y + 70 + (i * 30)), Color.DarkGray);
+                        }
+                        if (i > 2)
+                        {
+                            spriteBatch.DrawString(font, (i + 1) + "th", new Vector2(position.X + 100 - font.MeasureString((i + 1) + "th").X / 2, position.Y + 70 + (i * 30)), Color.DarkGray);
                         }
 
                         spriteBatch.DrawString(font, "Send Invite", new Vector2(position.X + 190, position.Y + 70 + 30 * i), Color.Black);

@@ -289,6 +289,11 @@ namespace BRIRIVO
 
                         this.menuExit.PauseVideo();
 
+                        if (GameSettings.isMusicEnabled)
+                        {
+                            MediaPlayer.Resume();
+                        }
+
                         this.UpdateSelectedMenu(this.menuRestart);
                         break;
                     case MainMenu.LiveParty:
@@ -308,6 +313,11 @@ namespace BRIRIVO
                     case MainMenu.Credits:
 
                         this.menuExit.PauseVideo();
+
+                        if (GameSettings.isMusicEnabled)
+                        {
+                            MediaPlayer.Resume();
+                        }
 
                         this.UpdateSelectedMenu(this.menuCredits);
                         break;

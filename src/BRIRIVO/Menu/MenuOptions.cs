@@ -92,7 +92,7 @@ namespace BRIRIVO
                     settings.isSFXEnabled = GameSettings.isSFXEnabled;
 
                     string filename = Path.Combine(container.Path, "settings.xml");
-                    Stream stream = File.Create(filename);
+                    using Stream stream = File.Create(filename);
                     XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                     serializer.Serialize(stream, settings);
                     stream.Close();

@@ -100,7 +100,8 @@ namespace BRIRIVO
                     if (iSelectedRocket < 0)
                         iSelectedRocket = 0;
 
-                    swoosh.Play();
+                    if (GameSettings.isSFXEnabled)
+                        swoosh.Play();
                 }
 
                 if (input.IsNewButtonPress(Buttons.DPadRight, GameHelper.ControllingPlayer) | (input.CurrentGamePadStates[(int)GameHelper.ControllingPlayer.Value].ThumbSticks.Left.X > .5f &
@@ -111,7 +112,8 @@ namespace BRIRIVO
                     if (iSelectedRocket > (rockets.Length - 1))
                         iSelectedRocket = (rockets.Length - 1);
 
-                    swoosh.Play();
+                    if (GameSettings.isSFXEnabled)
+                        swoosh.Play();
                 }
 
                 switch (iSelectedRocket)
@@ -172,7 +174,7 @@ namespace BRIRIVO
                 }
                 else
                 {
-                    Vector2 rocketShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-10, 10) / 10);
+                    Vector2 rocketShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-10, 10) / 10f);
                     Vector2 flameShake = new Vector2(GameHelper.Random.Next(-2, 2), GameHelper.Random.Next(-1, 1));
 
                     switch (iSelectedRocket)

@@ -268,7 +268,10 @@ namespace BRIRIVO
 
                     }
 
-                    menuSwoosh.Play();
+                    if (GameSettings.isSFXEnabled)
+                    {
+                        menuSwoosh.Play();
+                    }
 
                 }
 
@@ -287,7 +290,10 @@ namespace BRIRIVO
 
                     }
 
-                    menuSwoosh.Play();
+                    if (GameSettings.isSFXEnabled)
+                    {
+                        menuSwoosh.Play();
+                    }
 
                 }
 
@@ -522,7 +528,7 @@ namespace BRIRIVO
 
                 {
 
-                    Vector2 randXY = new Vector2(FENVOLOR.Helpers.GameHelper.Random.Next(-2, 2), FENVOLOR.Helpers.GameHelper.Random.Next(-10, 10) / 10);
+                    Vector2 randXY = new Vector2(FENVOLOR.Helpers.GameHelper.Random.Next(-2, 2), FENVOLOR.Helpers.GameHelper.Random.Next(-10, 10) / 10f);
                     Vector2 randXY2 = new Vector2(FENVOLOR.Helpers.GameHelper.Random.Next(-2, 2), FENVOLOR.Helpers.GameHelper.Random.Next(-1, 1));
 
 
@@ -1012,9 +1018,9 @@ namespace BRIRIVO
 
 
 
-                    FileStream fs = File.Create(filename);
+                    using FileStream fs = File.Create(filename);
 
-                    BinaryWriter sw = new BinaryWriter(fs);
+                    using BinaryWriter sw = new BinaryWriter(fs);
 
 
 

@@ -55,7 +55,7 @@ namespace BRIRIVO
                 {
                     fPos -= 20 * (float)gameTime.ElapsedGameTime.TotalSeconds;
                 }
-                fPos = MathHelper.Clamp(fPos, 0, Main.sessionMenu.TopScores.TopScores.Count());
+                fPos = MathHelper.Clamp(fPos, 0, showWorldLeaderboard ? Main.sessionMenu.TopScores.TopScores.Count() : Main.sessionMenu.TopScores.TopFriendScores.Count());
             }
 
 

@@ -110,7 +110,10 @@ namespace BRIRIVO
                         container = GameHelper.StorageDeviceManager.Device.OpenContainer("AvatarRockets");
 
                     if (container == null)
+                    {
                         GameHelper.StorageDeviceManager.PromptForDevice();
+                        return;
+                    }
 
                     try
                     {
@@ -126,7 +129,7 @@ namespace BRIRIVO
                         If it doesn't, a new one will be created. Once it is open, it will
                         be assigned a filestream and thus will be accessible through the
                         filestream object.*/
-                        Stream stream = File.Create(filepath);
+                        using Stream stream = File.Create(filepath);
 
                         //Create a new XmlSerializer instance with the type of the save data.
                         XmlSerializer serializer = new XmlSerializer(typeof(HiScores));
@@ -375,12 +378,12 @@ namespace BRIRIVO
                         if (Main.Attempts < 5)
                         {
                             spriteBatch.DrawString(smallFont, "launching in " + iSeconds, new Vector2(945, 595 + smallFont.MeasureString("1").Y / 2),
-                          Color.Black, 0, new Vector2(smallFont.MeasureString("starting in " + iSeconds).X / 2, smallFont.MeasureString("1").Y / 2), scale, SpriteEffects.None, 0);
+                          Color.Black, 0, new Vector2(smallFont.MeasureString("launching in " + iSeconds).X / 2, smallFont.MeasureString("1").Y / 2), scale, SpriteEffects.None, 0);
                         }
                         else
                         {
                             spriteBatch.DrawString(smallFont, "back to lobby in " + iSeconds, new Vector2(925, 595 + smallFont.MeasureString("1").Y / 2),
-                           Color.Black, 0, new Vector2(smallFont.MeasureString("starting in " + iSeconds).X / 2, smallFont.MeasureString("1").Y / 2), scale, SpriteEffects.None, 0);
+                           Color.Black, 0, new Vector2(smallFont.MeasureString("back to lobby in " + iSeconds).X / 2, smallFont.MeasureString("1").Y / 2), scale, SpriteEffects.None, 0);
                         }
                     }
                 }
